@@ -18,7 +18,7 @@ namespace MideVan
 		XB.EleStato m_st;
 		string m_is;
 
-		public XnaElemento() : this(XB.EleStato.Normale, string.Empty) { }
+		public XnaElemento() : this(XB.EleStato.Nessuno, string.Empty) { }
 		public XnaElemento(XB.EleStato st) : this(st, string.Empty) { }
 		public XnaElemento(XB.EleStato st, string eis)
 		{

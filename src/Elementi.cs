@@ -38,7 +38,7 @@ namespace MideVan
 		public XnaEleTesto2DBase(G3dPunto p, string t, G2d.Allineamento a)
 			: this(p, t, a, string.Empty) { }
 		public XnaEleTesto2DBase(G3dPunto p, string t, G2d.Allineamento a, string eis)
-			: this(p, t, a, eis, XB.EleStato.Normale) { }
+			: this(p, t, a, eis, XB.EleStato.Nessuno) { }
 		public XnaEleTesto2DBase(G3dPunto p, string t, G2d.Allineamento a, string eis, XB.EleStato st)
 			: base(st, eis)
 		{

@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Xml.Serialization;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
 using MideVan;
 

@@ -1,7 +1,7 @@
 using System;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
-using XnaBase;
+using static MideVan.XnaBase;
 
 namespace MideVan
 {

@@ -78,7 +78,7 @@ namespace MideVan
         /// <param name="eis">identificativo istanza</param>
         public XnaEleGraficoAreaColori(G3dPunto o, G3dVettore ax, G3dVettore ay, double[] gx, double[] gy,
             Color colmin, Color colmed, Color colmax, bool sf, Color colsf, bool eb, bool ab, String eis)
-            : this(o, ax, ay, gx, gy, colmin, colmed, colmax, sf, colsf, eb, ab, eis, XnaBase.EleStato.None)
+            : this(o, ax, ay, gx, gy, colmin, colmed, colmax, sf, colsf, eb, ab, eis, XnaBase.EleStato.Nessuno)
         { }
 
 
@@ -229,7 +229,7 @@ namespace MideVan
         public XnaEleGraficoAreaColori(G3dPunto o, G3dVettore ax, G3dVettore ay, double[] gx, double[] gy,
             double gymin, double gymed, double gymax, Color colmin, Color colmed, Color colmax,
             bool sf, Color colsf, bool eb, bool ab, String eis)
-            : this(o, ax, ay, gx, gy, gymin, gymed, gymax, colmin, colmed, colmax, sf, colsf, eb, ab, eis, XnaBase.EleStato.None)
+            : this(o, ax, ay, gx, gy, gymin, gymed, gymax, colmin, colmed, colmax, sf, colsf, eb, ab, eis, XnaBase.EleStato.Nessuno)
         { }
 
 
@@ -711,6 +711,7 @@ namespace MideVan
                 // ritorno
                 return res;
             }
+            {
             // calcolo coefficienti scala
             double scx, scy;
             CalcolaScala(out scx, out scy);
@@ -803,6 +804,7 @@ namespace MideVan
             // ritorno
             res.Id = String.Empty;
             return res;
+            }
         }
 
 

@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Input;
 using MideVan;
 
 namespace MideVan
@@ -50,7 +49,7 @@ namespace MideVan
 
         public XnaEleIVBCilindroColori(G3dPunto pt0, G3dPunto pt1,
             double r0, double r1, Color col0, Color col1, int nv, int nl, bool eb, bool ab, bool al, string eis)
-            : this(pt0, pt1, r0, r1, col0, col1, nv, nl, eb, ab, al, eis, XnaBase.EleStato.Normale)
+            : this(pt0, pt1, r0, r1, col0, col1, nv, nl, eb, ab, al, eis, XnaBase.EleStato.Nessuno)
         {
         }
 

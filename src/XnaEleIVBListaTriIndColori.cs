@@ -208,7 +208,7 @@ namespace MideVan
         /// <summary>
         /// The alpha-in-colour flag defaults to true in the shorter constructors.
         /// </summary>
-        public XnaEleIVBListaTriIndColori(G3dPunto[] pt, Color[] ct, uint[] it, CullMode cm, bool ab, bool eb, bool al, string eis) : this(pt, ct, it, cm, ab, eb, al, eis, XnaBase.EleStato.Normale)
+        public XnaEleIVBListaTriIndColori(G3dPunto[] pt, Color[] ct, uint[] it, CullMode cm, bool ab, bool eb, bool al, string eis) : this(pt, ct, it, cm, ab, eb, al, eis, XnaBase.EleStato.Nessuno)
         {
         }
 

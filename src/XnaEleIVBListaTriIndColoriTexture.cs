@@ -165,7 +165,7 @@ namespace MideVan
       : this(pt, ct, tc, it, t2d, cm, tam, ab, eb, true, eis)
     { }
     public XnaEleIVBListaTriIndColoriTexture(G3dPunto[] pt, Color[] ct, G2dPunto[] tc, uint[] it, string t2d, CullMode cm, TextureAddressMode? tam, bool ab, bool eb, bool al, string eis)
-      : this(pt, ct, tc, it, t2d, cm, tam, ab, eb, al, eis, XnaBase.EleStato.Normale)
+      : this(pt, ct, tc, it, t2d, cm, tam, ab, eb, al, eis, XnaBase.EleStato.Nessuno)
     { }
     public XnaEleIVBListaTriIndColoriTexture(G3dPunto[] pt, Color[] ct, G2dPunto[] tc, uint[] it, string t2d, CullMode cm, TextureAddressMode? tam, bool ab, bool eb, bool al, string eis, XnaBase.EleStato st)
       : base(eis, st)

@@ -90,7 +90,7 @@ namespace MideVan
             Boolean ab,
             Boolean al,
             string eis)
-            : this(pos, lx, ly, lz, col, eb, ab, al, eis, XnaBase.EleStato.Ok)
+            : this(pos, lx, ly, lz, col, eb, ab, al, eis, XnaBase.EleStato.Nessuno)
             {
             }
 

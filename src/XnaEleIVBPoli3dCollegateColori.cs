@@ -1,7 +1,7 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using XnaBase;
+using static MideVan.XnaBase;
 
 namespace MideVan
 {
@@ -41,7 +41,7 @@ namespace MideVan
         }
 
         public XnaEleIVBPoli3dCollegateColori(G3dPolilinea pol0, G3dPolilinea pol1, Color col0, Color col1, Int32 nl, Boolean eb, Boolean ab, Boolean al, String eis)
-            : this(pol0, pol1, col0, col1, nl, eb, ab, al, eis, EleStato.Normale)
+            : this(pol0, pol1, col0, col1, nl, eb, ab, al, eis, EleStato.Nessuno)
         {
         }
 

@@ -3,7 +3,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
 
 using XB = MideVan.XnaBase;
 
@@ -30,7 +29,7 @@ namespace MideVan
 
 		public XnaEleIVBSferaColori(G3dPunto cs, double rs, Color col0, Color col1, int nip, int nim, bool eb, bool ab, string eis) : this(cs, rs, col0, col1, nip, nim, eb, ab, true, eis) { }
 
-		public XnaEleIVBSferaColori(G3dPunto cs, double rs, Color col0, Color col1, int nip, int nim, bool eb, bool ab, bool al, string eis) : this(cs, rs, col0, col1, nip, nim, eb, ab, al, eis, XB.EleStato.Normale) { }
+		public XnaEleIVBSferaColori(G3dPunto cs, double rs, Color col0, Color col1, int nip, int nim, bool eb, bool ab, bool al, string eis) : this(cs, rs, col0, col1, nip, nim, eb, ab, al, eis, XB.EleStato.Nessuno) { }
 		
 		public XnaEleIVBSferaColori(G3dPunto cs, double rs, Color col0, Color col1, int nip, int nim, bool eb, bool ab, bool al, string eis, XB.EleStato st) : base(eis, st)
 		{

@@ -39,7 +39,7 @@ namespace MideVan
         // Costruttore
         public XnaEleModello(string mn, XnaTrasformazione tr, string eis)
             :
-            this(mn, tr, eis, XnaBase.EleStato.Normale)
+            this(mn, tr, eis, XnaBase.EleStato.Nessuno)
         {
             return;
         }

@@ -34,7 +34,7 @@ namespace MideVan
 		/// <param name="pol">Polilinea contenente i vertici.</param>
 		/// <param name="col">Colore dei vertici.</param>
 		/// <param name="eis">Informazioni riassuntive.</param>
-		public XnaElePolilineaColore(G3dPolilinea pol, Color col, string eis): this(pol, col, eis, XnaBase.EleStato.Normale)
+		public XnaElePolilineaColore(G3dPolilinea pol, Color col, string eis): this(pol, col, eis, XnaBase.EleStato.Nessuno)
 		{
 		}
 

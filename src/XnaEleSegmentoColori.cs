@@ -42,7 +42,7 @@ namespace MideVan
 
         // Costruttore di un segmento da un punto ad un altro con stringa informativa
         public XnaEleSegmentoColori(G3dPunto p0, XColor c0, G3dPunto p1, XColor c1, string eis)
-            : this(p0, c0, p1, c1, eis, XnaBase.EleStato.Default)
+            : this(p0, c0, p1, c1, eis, XnaBase.EleStato.Nessuno)
         {
         }
 

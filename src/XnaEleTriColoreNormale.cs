@@ -78,7 +78,7 @@ namespace MideVan
       G3dPunto p2, Color c2,
       CullMode cm, bool ab, bool eb, string eis
       ) :
-      this(p0, c0, p1, c1, p2, c2, cm, ab, eb, eis, XnaBase.EleStato.Normale)
+      this(p0, c0, p1, c1, p2, c2, cm, ab, eb, eis, XnaBase.EleStato.Nessuno)
     {
     }
 
@@ -179,7 +179,7 @@ namespace MideVan
       G3dPunto p2, G3dVettore n2, Color c2,
       CullMode cm, bool ab, bool eb, string eis
       ) :
-      this(p0, n0, c0, p1, n1, c1, p2, n2, c2, cm, ab, eb, eis, XnaBase.EleStato.Normale)
+      this(p0, n0, c0, p1, n1, c1, p2, n2, c2, cm, ab, eb, eis, XnaBase.EleStato.Nessuno)
     {
     }
 
@@ -253,7 +253,7 @@ namespace MideVan
     /// <param name="ab"></param>
     /// <param name="eb"></param>
     public XnaEleTriColoreNormale(IList<G3dPunto> p, IList<Color> c, CullMode cm, bool ab, bool eb, string eis) :
-      this(p, c, cm, ab, eb, eis, XnaBase.EleStato.Normale)
+      this(p, c, cm, ab, eb, eis, XnaBase.EleStato.Nessuno)
     {
     }
 
@@ -320,7 +320,7 @@ namespace MideVan
     /// <param name="ab"></param>
     /// <param name="eb"></param>
     public XnaEleTriColoreNormale(IList<G3dPunto> p, IList<G3dVettore> n, IList<Color> c, CullMode cm, bool ab, bool eb, string eis) :
-      this(p, n, c, cm, ab, eb, eis, XnaBase.EleStato.Normale)
+      this(p, n, c, cm, ab, eb, eis, XnaBase.EleStato.Nessuno)
     {
     }
 

@@ -329,7 +329,7 @@ namespace MideVan
         { }
 
         public XnaEleIVBPoligono3dColori(G3dPolilinea pol, Microsoft.Xna.Framework.Color col, bool eb, bool ab, bool al, string eis)
-            : this(pol, col, eb, ab, al, eis, XnaBase.EleStato.Attivo)
+            : this(pol, col, eb, ab, al, eis, XnaBase.EleStato.Nessuno)
         { }
 
         public XnaEleIVBPoligono3dColori(G3dPolilinea pol, Microsoft.Xna.Framework.Color col, bool eb, bool ab, bool al, string eis, XnaBase.EleStato st)
