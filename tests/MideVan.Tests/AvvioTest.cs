@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using MideVan;
+using Xunit;
+
+public class AvvioTest
+{
+    sealed class CtrRegistrato : CtrMiniXna
+    {
+        public readonly List<string> Chiamate = new List<string>();
+        protected override void Update(TimeSpan tt, TimeSpan dt) { Chiamate.Add("Update"); base.Update(tt, dt); }
+        protected override void Draw() { Chiamate.Add("Draw"); base.Draw(); }
+    }
+
+    [Fact]
+    public void AvvioDisegnoEChiusura()
+    {
+        CtrRegistrato c = new CtrRegistrato();
+        XnaGraphicsDeviceService gds;
+        using (Banco b = new Banco(c))
+        {
+            Assert.NotNull(c.GraphicsDevice);
+            gds = (XnaGraphicsDeviceService)c.Services.GetService(typeof(IGraphicsDeviceService));
+            Assert.Same(c.GraphicsDevice, gds.GraphicsDevice);
+            c.Chiamate.Clear();
+            b.Dipingi();
+            Assert.Equal(new[] { "Update", "Draw" }, c.Chiamate.GetRange(0, 2));
+            b.Form.ClientSize = new System.Drawing.Size(600, 500);
+            b.Dipingi();
+            Assert.Equal(600, c.GraphicsDevice.PresentationParameters.BackBufferWidth);
+        }
+        Assert.Null(gds.GraphicsDevice);
+    }
+
+    [Fact]
+    public void Device()
+    {
+        using (Banco b = new Banco())
+        {
+            string[] ll = b.Ctr.XnaDeviceListaAdapter();
+            Assert.Single(ll);
+            Assert.Contains("DEFAULT ADAPTER", ll[0]);
+            Assert.Contains("DEVICE", b.Ctr.XnaDeviceInfo());
+            Assert.Contains("DeviceName", b.Ctr.XnaDeviceInfoAdapter(0));
+            Assert.Equal("Adapter not found", b.Ctr.XnaDeviceInfoAdapter(1));
+            Assert.True(b.Ctr.XnaDeviceImposta(null, null, null, 4, null, null));
+            SurfaceFormat bbf; DepthFormat dsf; PresentInterval pi; int msc; DisplayOrientation dor; RenderTargetUsage rtu;
+            b.Ctr.XnaDeviceInfo(out bbf, out dsf, out pi, out msc, out dor, out rtu);
+            Assert.Equal(4, msc);
+            Assert.Equal(DepthFormat.Depth24, dsf);
+            Assert.True(b.Ctr.XnaDeviceImpostaAdapter(0));
+            Assert.False(b.Ctr.XnaDeviceImpostaAdapter(1));
+        }
+    }
+
+    [Fact]
+    public void FontPredefinitoMisuraIlTesto()
+    {
+        using (Banco b = new Banco())
+        {
+            XnaRisorse r = new XnaRisorse(b.Ctr.Services);
+            XnaFontDaBitmap f = r.DefaultFont();
+            Assert.NotNull(f);
+            Vector2 d = f.MisuraTesto("abc" + Environment.NewLine + "defgh");
+            Assert.Equal(new Vector2(5 * 18, 2 * 30), d);
+            r.DistruggiRisorse();
+        }
+    }
+}
