@@ -8,20 +8,13 @@ using Xunit;
 
 public class AvvioTest
 {
-    sealed class CtrRegistrato : CtrMiniXna
-    {
-        public readonly List<string> Chiamate = new List<string>();
-        protected override void Update(TimeSpan tt, TimeSpan dt) { Chiamate.Add("Update"); base.Update(tt, dt); }
-        protected override void Draw() { Chiamate.Add("Draw"); base.Draw(); }
-    }
-
     [Fact]
     public void AvvioDisegnoEChiusura()
     {
-        CtrRegistrato c = new CtrRegistrato();
         XnaGraphicsDeviceService gds;
-        using (Banco b = new Banco(c))
+        using (Banco b = new Banco())
         {
+            CtrProva c = b.Ctr;
             Assert.NotNull(c.GraphicsDevice);
             gds = (XnaGraphicsDeviceService)c.Services.GetService(typeof(IGraphicsDeviceService));
             Assert.Same(c.GraphicsDevice, gds.GraphicsDevice);
