@@ -597,7 +597,7 @@ namespace MideVan
           GraphicsDevice.SetRenderTarget(null);
           //
           using (FileStream es = new FileStream(fn, FileMode.Create))
-            rt.SaveAsJpeg(es, GraphicsDevice.Viewport.Width, GraphicsDevice.Viewport.Height);
+            rt.SaveAsJpeg(es, rt.Width, rt.Height);
           }
         }
       catch (Exception)
