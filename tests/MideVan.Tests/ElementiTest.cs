@@ -78,4 +78,19 @@ public class ElementiTest
             }
         }
     }
+
+    [Fact]
+    public void TestoCangianteConPosizioneEStringaAnimate()
+    {
+        using (Banco b = new Banco())
+        {
+            XnaEleTesto2DCangiante t = new XnaEleTesto2DCangiante(G3dPunto.Zero, "", 1f, "t");
+            t.Punto = new XnaPosAnimata(G3dPunto.Zero, (tt, dt) => new G3dPunto(7, tt > 0 ? 1 : 0, 0));
+            t.Testo = new XnaStrAnimata("", (tt, dt) => tt > 0 ? "dopo" : "prima");
+            b.Ctr.XnaScenaAggiungi(t);
+            b.Dipingi();
+            Assert.Equal("dopo", t.Testo.Txt);
+            Assert.Equal(XnaBase.RHPunto(new G3dPunto(7, 1, 0)), t.SferaCircoscritta(null).Center);
+        }
+    }
 }

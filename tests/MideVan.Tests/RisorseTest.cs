@@ -31,6 +31,13 @@ public class RisorseTest
             Vector3 cm = Vector3.Transform(XnaBase.RHPunto(new G3dPunto(1, 1, 0)), Matrix.CreateFromAxisAngle(Vector3.UnitX, MathHelper.PiOver2));
             Assert.True(Vector3.Distance(cm + new Vector3(10, 0, 0), s.Center) < 0.05f, s.ToString());
             Assert.InRange(s.Radius, 1.41f, 1.45f);
+            XnaTrAnimata ta = new XnaTrAnimata { Animazione = (t, dt, srt) => srt.ImpostaTraslazione(20, 0, 0) };
+            c.XnaScenaSvuota();
+            c.XnaScenaAggiungi(new XnaEleModello("quadro", ta, "animato"));
+            b.Dipingi();
+            c.XnaScenaCalcolaDimensioni();
+            s = ScenaTest.Campo<BoundingSphere>(c, "m_mv0");
+            Assert.True(Vector3.Distance(cm + new Vector3(20, 0, 0), s.Center) < 0.05f, s.ToString());
             Assert.True(c.XnaModelloEsiste("quadro"));
             Assert.True(c.XnaModelloRimuovi("quadro"));
             Assert.False(c.XnaModelloEsiste("quadro"));
