@@ -199,8 +199,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public RasterizerState RasterizerState { get; set; }
         public SamplerStateCollection SamplerStates { get; private set; }
         public IndexBuffer Indices { get; set; }
-        public bool IsDisposed { get; private set; }
-
         public void Reset() { Reset(m_pp); }
 
         public void Reset(PresentationParameters presentationParameters) { Reset(presentationParameters, Adapter); }
@@ -236,7 +234,7 @@ namespace Microsoft.Xna.Framework.Graphics
         public void DrawUserPrimitives<T>(PrimitiveType primitiveType, T[] vertexData, int vertexOffset, int primitiveCount) where T : struct { }
         public void DrawUserPrimitives<T>(PrimitiveType primitiveType, T[] vertexData, int vertexOffset, int primitiveCount, VertexDeclaration vertexDeclaration) where T : struct { }
         public void Present() { }
-        public void Dispose() { IsDisposed = true; }
+        public void Dispose() { }
     }
 
     [Serializable]
@@ -299,7 +297,6 @@ namespace Microsoft.Xna.Framework.Graphics
     [Serializable]
     public struct VertexPosition
     {
-        public Vector3 Position;
     }
 
     public class VertexBuffer : GraphicsResource
@@ -430,8 +427,6 @@ namespace Microsoft.Xna.Framework.Graphics
     public sealed class EffectPassCollection : IEnumerable<EffectPass>
     {
         readonly EffectPass[] m_p = { new EffectPass() };
-        public int Count { get { return m_p.Length; } }
-        public EffectPass this[int index] { get { return m_p[index]; } }
         public IEnumerator<EffectPass> GetEnumerator() { return ((IEnumerable<EffectPass>)m_p).GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }

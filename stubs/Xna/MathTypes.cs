@@ -358,8 +358,6 @@ namespace Microsoft.Xna.Framework
     [Serializable]
     public struct Plane
     {
-        public Vector3 Normal;
-        public float D;
     }
 
     public class BoundingFrustum
