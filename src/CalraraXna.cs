@@ -126,6 +126,19 @@ namespace MideVan
                 Matrix m = (ms * mr) * mt;
                 return m;
             }
+            /// <summary>
+            /// Confronta scala, rotazione e traslazione con un altro oggetto srt.
+            /// </summary>
+            /// <param name="obj">Altro oggetto.</param>
+            public override bool Equals(object obj)
+            {
+                DatiSrt d = obj as DatiSrt;
+                return d != null && m_s.Equals(d.m_s) && m_r.Equals(d.m_r) && m_t.Equals(d.m_t);
+            }
+            public override int GetHashCode()
+            {
+                return m_s.GetHashCode() ^ m_r.GetHashCode() ^ m_t.GetHashCode();
+            }
         }
         /// <summary>
         /// Stored already in XNA coordinates. Centro converts this value both ways, and Pivot hands
@@ -346,9 +359,7 @@ namespace MideVan
                 return false;
             }
             XnaTrFissa t = obj as XnaTrFissa;
-            // DatiSrt does not override Equals here, so this compares references. Two
-            // transformations with separate srt objects are unequal even when their data is
-            // identical, and a clone is never equal to its source.
+            // DatiSrt compares its scale, rotation and translation, so a clone equals its source.
             if (!object.Equals(m_srt, t.m_srt))
             {
                 return false;

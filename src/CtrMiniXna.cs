@@ -603,9 +603,10 @@ namespace MideVan
       catch (Exception)
         {
         // On any failure the render target is unbound again, so later frames draw to the back
-        // buffer. Errors are otherwise swallowed.
+        // buffer, and the error reaches the caller.
         if (object.ReferenceEquals(GraphicsDevice, null) == false)
           GraphicsDevice.SetRenderTarget(null);
+        throw;
         }
       }
     public string XnaRicercaInfo(int x0pix, int y0pix, bool cc)

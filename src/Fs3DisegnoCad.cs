@@ -1384,7 +1384,7 @@ namespace MideVan
             // The diagram base is moved 0.1 of the diagram height off the axis, so the fill does
             // not cover the element line.
             G3dPunto pa = pi + 0.1 * dy;
-            dis.Add(new XnaEleGraficoAreaColori(pa, dx, dy, pun, val, this.m_sol_conp, Color.White, this.m_sol_conn, true, this.m_sol_sfe, true, opz.AttivaTrasparenza));
+            dis.Add(this.Grafico(pa, dx, dy, pun, val, this.m_cal_cvn_nx, this.m_cal_cvp_nx, this.m_sol_conp, this.m_sol_conn, opz.AttivaTrasparenza));
         }
 
         /// <summary>
@@ -1486,13 +1486,13 @@ namespace MideVan
             G3dPunto pa = pi;
             if (!b_mz && !opz.NascondiSollecitazioniM) {
                 pa += 0.1 * dy;
-                dis.Add(new XnaEleGraficoAreaColori(pa, dx, dy, pun, mz, this.m_sol_comp, Color.White, this.m_sol_comn, true, this.m_sol_sfe, true, opz.AttivaTrasparenza));
+                dis.Add(this.Grafico(pa, dx, dy, pun, mz, this.m_cal_cvn_mz, this.m_cal_cvp_mz, this.m_sol_comp, this.m_sol_comn, opz.AttivaTrasparenza));
                 pa += dy;
             }
 
             if (!b_vy && !opz.NascondiSollecitazioniT) {
                 pa += 0.1 * dy;
-                dis.Add(new XnaEleGraficoAreaColori(pa, dx, dy, pun, vy, this.m_sol_covp, Color.White, this.m_sol_covn, true, this.m_sol_sfe, true, opz.AttivaTrasparenza));
+                dis.Add(this.Grafico(pa, dx, dy, pun, vy, this.m_cal_cvn_ny, this.m_cal_cvp_ny, this.m_sol_covp, this.m_sol_covn, opz.AttivaTrasparenza));
                 pa += dy;
             }
 
@@ -1505,13 +1505,13 @@ namespace MideVan
             pa = pi;
             if (!b_my && !opz.NascondiSollecitazioniM) {
                 pa += 0.1 * dy;
-                dis.Add(new XnaEleGraficoAreaColori(pa, dx, dy, pun, my, this.m_sol_comp, Color.White, this.m_sol_comn, true, this.m_sol_sfe, true, opz.AttivaTrasparenza));
+                dis.Add(this.Grafico(pa, dx, dy, pun, my, this.m_cal_cvn_my, this.m_cal_cvp_my, this.m_sol_comp, this.m_sol_comn, opz.AttivaTrasparenza));
                 pa += dy;
             }
 
             if (!b_vz && !opz.NascondiSollecitazioniT) {
                 pa += 0.1 * dy;
-                dis.Add(new XnaEleGraficoAreaColori(pa, dx, dy, pun, vz, this.m_sol_covp, Color.White, this.m_sol_covn, true, this.m_sol_sfe, true, opz.AttivaTrasparenza));
+                dis.Add(this.Grafico(pa, dx, dy, pun, vz, this.m_cal_cvn_nz, this.m_cal_cvp_nz, this.m_sol_covp, this.m_sol_covn, opz.AttivaTrasparenza));
                 pa += dy;
             }
 
@@ -1525,13 +1525,13 @@ namespace MideVan
             pa = pi;
             if (!b_vx && !opz.NascondiSollecitazioniN) {
                 pa += 0.1 * dy;
-                dis.Add(new XnaEleGraficoAreaColori(pa, dx, dy, pun, vx, this.m_sol_conp, Color.White, this.m_sol_conn, true, this.m_sol_sfe, true, opz.AttivaTrasparenza));
+                dis.Add(this.Grafico(pa, dx, dy, pun, vx, this.m_cal_cvn_nx, this.m_cal_cvp_nx, this.m_sol_conp, this.m_sol_conn, opz.AttivaTrasparenza));
                 pa += dy;
             }
 
             if (!b_mx && !opz.NascondiSollecitazioniM) {
                 pa += 0.1 * dy;
-                dis.Add(new XnaEleGraficoAreaColori(pa, dx, dy, pun, mx, this.m_sol_comp, Color.White, this.m_sol_comn, true, this.m_sol_sfe, true, opz.AttivaTrasparenza));
+                dis.Add(this.Grafico(pa, dx, dy, pun, mx, this.m_cal_cvn_mx, this.m_cal_cvp_mx, this.m_sol_comp, this.m_sol_comn, opz.AttivaTrasparenza));
                 pa += dy;
             }
         }
@@ -1630,13 +1630,13 @@ namespace MideVan
             G3dPunto pa = pi;
             if (!b_mz && !opz.NascondiSollecitazioniM) {
                 pa += 0.1 * dy;
-                dis.Add(new XnaEleGraficoAreaColori(pa, dx, dy, pun, mz, this.m_sol_comp, Color.White, this.m_sol_comn, true, this.m_sol_sfe, true, opz.AttivaTrasparenza));
+                dis.Add(this.Grafico(pa, dx, dy, pun, mz, this.m_cal_cvn_mz, this.m_cal_cvp_mz, this.m_sol_comp, this.m_sol_comn, opz.AttivaTrasparenza));
                 pa += dy;
             }
 
             if (!b_vy && !opz.NascondiSollecitazioniT) {
                 pa += 0.1 * dy;
-                dis.Add(new XnaEleGraficoAreaColori(pa, dx, dy, pun, vy, this.m_sol_covp, Color.White, this.m_sol_covn, true, this.m_sol_sfe, true, opz.AttivaTrasparenza));
+                dis.Add(this.Grafico(pa, dx, dy, pun, vy, this.m_cal_cvn_ny, this.m_cal_cvp_ny, this.m_sol_covp, this.m_sol_covn, opz.AttivaTrasparenza));
                 pa += dy;
             }
 
@@ -1647,13 +1647,13 @@ namespace MideVan
             pa = pi;
             if (!b_my && !opz.NascondiSollecitazioniM) {
                 pa += 0.1 * dy;
-                dis.Add(new XnaEleGraficoAreaColori(pa, dx, dy, pun, my, this.m_sol_comp, Color.White, this.m_sol_comn, true, this.m_sol_sfe, true, opz.AttivaTrasparenza));
+                dis.Add(this.Grafico(pa, dx, dy, pun, my, this.m_cal_cvn_my, this.m_cal_cvp_my, this.m_sol_comp, this.m_sol_comn, opz.AttivaTrasparenza));
                 pa += dy;
             }
 
             if (!b_vz && !opz.NascondiSollecitazioniT) {
                 pa += 0.1 * dy;
-                dis.Add(new XnaEleGraficoAreaColori(pa, dx, dy, pun, vz, this.m_sol_covp, Color.White, this.m_sol_covn, true, this.m_sol_sfe, true, opz.AttivaTrasparenza));
+                dis.Add(this.Grafico(pa, dx, dy, pun, vz, this.m_cal_cvn_nz, this.m_cal_cvp_nz, this.m_sol_covp, this.m_sol_covn, opz.AttivaTrasparenza));
                 pa += dy;
             }
 
@@ -1665,15 +1665,33 @@ namespace MideVan
             pa = pi;
             if (!b_vx && !opz.NascondiSollecitazioniN) {
                 pa += 0.1 * dy;
-                dis.Add(new XnaEleGraficoAreaColori(pa, dx, dy, pun, vx, this.m_sol_conp, Color.White, this.m_sol_conn, true, this.m_sol_sfe, true, opz.AttivaTrasparenza));
+                dis.Add(this.Grafico(pa, dx, dy, pun, vx, this.m_cal_cvn_nx, this.m_cal_cvp_nx, this.m_sol_conp, this.m_sol_conn, opz.AttivaTrasparenza));
                 pa += dy;
             }
 
             if (!b_mx && !opz.NascondiSollecitazioniM) {
                 pa += 0.1 * dy;
-                dis.Add(new XnaEleGraficoAreaColori(pa, dx, dy, pun, mx, this.m_sol_comp, Color.White, this.m_sol_comn, true, this.m_sol_sfe, true, opz.AttivaTrasparenza));
+                dis.Add(this.Grafico(pa, dx, dy, pun, mx, this.m_cal_cvn_mx, this.m_cal_cvp_mx, this.m_sol_comp, this.m_sol_comn, opz.AttivaTrasparenza));
                 pa += dy;
             }
+        }
+
+        /// <summary>
+        /// Crea il diagramma di una sollecitazione.
+        /// </summary>
+        /// <param name="cvn">Il fattore di scala dei valori negativi.</param>
+        /// <param name="cvp">Il fattore di scala dei valori positivi.</param>
+        private XnaEleGraficoAreaColori Grafico(G3dPunto pa, G3dVettore dx, G3dVettore dy, double[] pun, double[] val, double cvn, double cvp, Color colp, Color coln, bool ab)
+        {
+            // Without proportions each diagram fills the height with its own range; with them every
+            // diagram of a component spans the range that its scale factors give.
+            if (!this.m_dim_gso) {
+                return new XnaEleGraficoAreaColori(pa, dx, dy, pun, val, colp, Color.White, coln, true, this.m_sol_sfe, true, ab);
+            }
+
+            double min = cvn > 0.0 ? -this.m_dim_dso / cvn : 0.0;
+            double max = cvp > 0.0 ? this.m_dim_dso / cvp : 0.0;
+            return new XnaEleGraficoAreaColori(pa, dx, dy, pun, val, min, 0.0, max, colp, Color.White, coln, true, this.m_sol_sfe, true, ab);
         }
 
         /// <summary>

@@ -27,15 +27,15 @@ namespace MideVan {
 
 		#region Costruttori
 		/// <summary>
-		/// Defaults: ten units along +Z looking down -Z with +Y up, 45 degree perspective, clip
-		/// planes from 1 to 10000.
+		/// Defaults: ten units along +Z looking down -Z with -Y up, as in the standard views, 45
+		/// degree perspective, clip planes from 1 to 10000.
 		/// </summary>
 		internal XnaCamera() {
 			m_pos = Vector3.Zero;
 			m_pos.Z += 10;
 			m_pos_at = null;
 			m_aob = Vector3.Forward;
-			m_asu = Vector3.Up;
+			m_asu = -Vector3.UnitY;
 			m_adx = Vector3.Right;
 			m_tp = XnaBase.TipoProiezione.Prospettica;
 			m_fov = MathHelper.PiOver4;

@@ -365,12 +365,14 @@ public sealed class XnaFontDaBitmap
 					return;
 				}
 			}
-			// Only a full newline sequence moves to a new line; x returns to the rounded start and
-			// y drops by the tallest glyph height.
+			// Only a full newline sequence moves to a new line; x returns to the rounded start, y
+			// drops by the tallest glyph height and the next character is read as a new one, so a
+			// second newline adds a blank line.
 			if (n == nl.Length)
 			{
 				pos.X = x0;
 				pos.Y += m_ci.AltezzaMax;
+				continue;
 			}
 			// Control characters, including a lone part of a newline, are skipped and neither
 			// drawn nor advance x.
@@ -418,6 +420,7 @@ public sealed class XnaFontDaBitmap
 				// Line and glyph advances are rounded per step, so at scala 1.5 a 7-pixel glyph
 				// advances 11, not 10.5, and rounding errors add up along a line.
 				pos.Y += Convert.ToSingle(Math.Round(m_ci.AltezzaMax * scala, 0));
+				continue;
 			}
 			if (Char.IsControl(str[i]))
 			{
@@ -461,6 +464,7 @@ public sealed class XnaFontDaBitmap
 			{
 				cx = 0;
 				dim.Y += m_ci.AltezzaMax;
+				continue;
 			}
 			if (Char.IsControl(str[i]))
 			{

@@ -122,7 +122,7 @@ namespace MideVan
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return m_p.GetHashCode();
 		}
 	}
 

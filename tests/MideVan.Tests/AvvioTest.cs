@@ -59,6 +59,7 @@ public class AvvioTest
             Assert.NotNull(f);
             Vector2 d = f.MisuraTesto("abc" + Environment.NewLine + "defgh");
             Assert.Equal(new Vector2(5 * 18, 2 * 30), d);
+            Assert.Equal(3 * 30, f.MisuraTesto("a" + Environment.NewLine + Environment.NewLine + "b").Y);
             r.DistruggiRisorse();
         }
     }

@@ -41,6 +41,10 @@ public class Fs3Test
             "IVBCilindroColori", "Testo2D", "IVBCilindroColori", "Testo2D",
             "IVBSferaColori", "IVBSferaColori", "IVBSferaColori", "PolilineaColore", "PolilineaColore", "PolilineaColore",
             "GraficoAreaColori", "GraficoAreaColori", "GraficoAreaColori" }, tutto);
+        // Kept proportions: the beam's N (0 to 2) is drawn on the range of the bar's (3).
+        Func<bool, double> massimoN = p => ScenaTest.Campo<double>(new Fs3DisegnoCad { MantieniProporzioneSollecitazioni = p }.Disegna(Modello()).Last(), "m_gymax");
+        Assert.Equal(3, massimoN(true));
+        Assert.Equal(2, massimoN(false));
 
         Action<Fs3DisegnoCad>[] opzioni = {
             x => x.NascondiNodi = true, x => x.NascondiElementi = true, x => x.NascondiAzioniNodali = true,

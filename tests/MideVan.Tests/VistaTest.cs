@@ -50,7 +50,13 @@ public class VistaTest
             int cambi = 0;
             c.XnaCameraChanged += delegate { cambi++; };
             c.XnaScenaAggiungi(new XnaElemento[] { Sfera(0, 0, 0, 1, "a"), Sfera(4, 2, 0, 1, "b") });
-            G3dPunto pos; G3dVettore aob, asu;
+            G3dPunto pos; G3dVettore aob, asu, asu0;
+            // The first paint keeps the default view's up axis.
+            using (CtrMiniXna n = new CtrMiniXna())
+                n.XnaVistaLeggi(out pos, out aob, out asu0);
+            b.Dipingi();
+            c.XnaVistaLeggi(out pos, out aob, out asu);
+            Assert.True((asu + -1 * asu0).Modulo < 1e-5, asu0 + " " + asu);
             c.XnaVistaImposta(new G3dPunto(1, -20, 3), new G3dVettore(0, 1, 0), new G3dVettore(0, 0, 1));
             c.XnaVistaLeggi(out pos, out aob, out asu);
             Assert.True(G3d.DistanzaPuntoPunto(pos, new G3dPunto(1, -20, 3)) < 1e-5);
