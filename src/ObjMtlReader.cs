@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 using MideVan;
@@ -173,18 +174,18 @@ namespace MideVan
                         if (this.m_cd.Length == 2)
                         {
                             // A single value is used for all three channels, e.g. "Ka 0.2" gives
-                            // (0.2, 0.2, 0.2). float.Parse follows the current culture's decimal
-                            // separator.
-                            this.m_mtl[this.m_mtl.Count - 1].Ka.R = float.Parse(this.m_cd[1]);
+                            // (0.2, 0.2, 0.2). Numbers are read with the dot as decimal separator,
+                            // whatever the current culture.
+                            this.m_mtl[this.m_mtl.Count - 1].Ka.R = float.Parse(this.m_cd[1], CultureInfo.InvariantCulture);
                             this.m_mtl[this.m_mtl.Count - 1].Ka.G = this.m_mtl[this.m_mtl.Count - 1].Ka.R;
                             this.m_mtl[this.m_mtl.Count - 1].Ka.B = this.m_mtl[this.m_mtl.Count - 1].Ka.R;
                             break;
                         }
                         if (this.m_cd.Length == 4)
                         {
-                            this.m_mtl[this.m_mtl.Count - 1].Ka.R = float.Parse(this.m_cd[1]);
-                            this.m_mtl[this.m_mtl.Count - 1].Ka.G = float.Parse(this.m_cd[2]);
-                            this.m_mtl[this.m_mtl.Count - 1].Ka.B = float.Parse(this.m_cd[3]);
+                            this.m_mtl[this.m_mtl.Count - 1].Ka.R = float.Parse(this.m_cd[1], CultureInfo.InvariantCulture);
+                            this.m_mtl[this.m_mtl.Count - 1].Ka.G = float.Parse(this.m_cd[2], CultureInfo.InvariantCulture);
+                            this.m_mtl[this.m_mtl.Count - 1].Ka.B = float.Parse(this.m_cd[3], CultureInfo.InvariantCulture);
                             break;
                         }
                         // Two values, or more than three, leave the colour unchanged.
@@ -205,16 +206,16 @@ namespace MideVan
                          */
                         if (this.m_cd.Length == 2)
                         {
-                            this.m_mtl[this.m_mtl.Count - 1].Kd.R = float.Parse(this.m_cd[1]);
+                            this.m_mtl[this.m_mtl.Count - 1].Kd.R = float.Parse(this.m_cd[1], CultureInfo.InvariantCulture);
                             this.m_mtl[this.m_mtl.Count - 1].Kd.G = this.m_mtl[this.m_mtl.Count - 1].Kd.R;
                             this.m_mtl[this.m_mtl.Count - 1].Kd.B = this.m_mtl[this.m_mtl.Count - 1].Kd.R;
                             break;
                         }
                         if (this.m_cd.Length == 4)
                         {
-                            this.m_mtl[this.m_mtl.Count - 1].Kd.R = float.Parse(this.m_cd[1]);
-                            this.m_mtl[this.m_mtl.Count - 1].Kd.G = float.Parse(this.m_cd[2]);
-                            this.m_mtl[this.m_mtl.Count - 1].Kd.B = float.Parse(this.m_cd[3]);
+                            this.m_mtl[this.m_mtl.Count - 1].Kd.R = float.Parse(this.m_cd[1], CultureInfo.InvariantCulture);
+                            this.m_mtl[this.m_mtl.Count - 1].Kd.G = float.Parse(this.m_cd[2], CultureInfo.InvariantCulture);
+                            this.m_mtl[this.m_mtl.Count - 1].Kd.B = float.Parse(this.m_cd[3], CultureInfo.InvariantCulture);
                             break;
                         }
                         return false;
@@ -234,7 +235,7 @@ namespace MideVan
                          */
                         if (this.m_cd.Length == 2)
                         {
-                            this.m_mtl[this.m_mtl.Count - 1].Ks.R = float.Parse(this.m_cd[1]);
+                            this.m_mtl[this.m_mtl.Count - 1].Ks.R = float.Parse(this.m_cd[1], CultureInfo.InvariantCulture);
                             this.m_mtl[this.m_mtl.Count - 1].Ks.G = this.m_mtl[this.m_mtl.Count - 1].Ks.R;
                             this.m_mtl[this.m_mtl.Count - 1].Ks.B = this.m_mtl[this.m_mtl.Count - 1].Ks.R;
                             break;
@@ -242,9 +243,9 @@ namespace MideVan
 
                         if (this.m_cd.Length == 4)
                         {
-                            this.m_mtl[this.m_mtl.Count - 1].Ks.R = float.Parse(this.m_cd[1]);
-                            this.m_mtl[this.m_mtl.Count - 1].Ks.G = float.Parse(this.m_cd[2]);
-                            this.m_mtl[this.m_mtl.Count - 1].Ks.B = float.Parse(this.m_cd[3]);
+                            this.m_mtl[this.m_mtl.Count - 1].Ks.R = float.Parse(this.m_cd[1], CultureInfo.InvariantCulture);
+                            this.m_mtl[this.m_mtl.Count - 1].Ks.G = float.Parse(this.m_cd[2], CultureInfo.InvariantCulture);
+                            this.m_mtl[this.m_mtl.Count - 1].Ks.B = float.Parse(this.m_cd[3], CultureInfo.InvariantCulture);
                             break;
                         }
                         return false;
@@ -283,7 +284,7 @@ namespace MideVan
                         {
                             // A later d statement for the same material overwrites the earlier
                             // one.
-                            this.m_mtl[this.m_mtl.Count - 1].D = float.Parse(this.m_cd[1]);
+                            this.m_mtl[this.m_mtl.Count - 1].D = float.Parse(this.m_cd[1], CultureInfo.InvariantCulture);
                             break;
                         }
                         return false;
@@ -301,7 +302,7 @@ namespace MideVan
                          */
                         if (this.m_cd.Length == 2)
                         {
-                            this.m_mtl[this.m_mtl.Count - 1].Ns = float.Parse(this.m_cd[1]);
+                            this.m_mtl[this.m_mtl.Count - 1].Ns = float.Parse(this.m_cd[1], CultureInfo.InvariantCulture);
                             break;
                         }
                         return false;
@@ -319,7 +320,7 @@ namespace MideVan
                          */
                         if (this.m_cd.Length == 2)
                         {
-                            this.m_mtl[this.m_mtl.Count - 1].Ni = float.Parse(this.m_cd[1]);
+                            this.m_mtl[this.m_mtl.Count - 1].Ni = float.Parse(this.m_cd[1], CultureInfo.InvariantCulture);
                             break;
                         }
                         return false;
@@ -424,7 +425,7 @@ namespace MideVan
         {
             // The upper bound excludes the last token, so the filename is never taken as an option
             // or an option value.
-            for (int i = 2; i < this.m_cd.Length - 1; i++)
+            for (int i = 1; i < this.m_cd.Length - 1; i++)
             {
                 switch (this.m_cd[i])
                 {
@@ -562,17 +563,17 @@ namespace MideVan
                             {
                                 // A value starting with "-", including a negative number, is taken
                                 // as the next option, so its component stays 0.
-                                mt.Offset.U = float.Parse(this.m_cd[i + 1]);
+                                mt.Offset.U = float.Parse(this.m_cd[i + 1], CultureInfo.InvariantCulture);
                                 i++;
                             }
                             if (i + 1 < (this.m_cd.Length - 1) && !this.m_cd[i + 1].StartsWith("-"))
                             {
-                                mt.Offset.V = float.Parse(this.m_cd[i + 1]);
+                                mt.Offset.V = float.Parse(this.m_cd[i + 1], CultureInfo.InvariantCulture);
                                 i++;
                             }
                             if (i + 1 < (this.m_cd.Length - 1) && !this.m_cd[i + 1].StartsWith("-"))
                             {
-                                mt.Offset.W = float.Parse(this.m_cd[i + 1]);
+                                mt.Offset.W = float.Parse(this.m_cd[i + 1], CultureInfo.InvariantCulture);
                                 i++;
                             }
                             break;
@@ -589,17 +590,17 @@ namespace MideVan
                                  */
                             if (i + 1 < (this.m_cd.Length - 1) && !this.m_cd[i + 1].StartsWith("-"))
                             {
-                                mt.Scale.U = float.Parse(this.m_cd[i + 1]);
+                                mt.Scale.U = float.Parse(this.m_cd[i + 1], CultureInfo.InvariantCulture);
                                 i++;
                             }
                             if (i + 1 < (this.m_cd.Length - 1) && !this.m_cd[i + 1].StartsWith("-"))
                             {
-                                mt.Scale.V = float.Parse(this.m_cd[i + 1]);
+                                mt.Scale.V = float.Parse(this.m_cd[i + 1], CultureInfo.InvariantCulture);
                                 i++;
                             }
                             if (i + 1 < (this.m_cd.Length - 1) && !this.m_cd[i + 1].StartsWith("-"))
                             {
-                                mt.Scale.W = float.Parse(this.m_cd[i + 1]);
+                                mt.Scale.W = float.Parse(this.m_cd[i + 1], CultureInfo.InvariantCulture);
                                 i++;
                             }
                             break;
@@ -616,17 +617,17 @@ namespace MideVan
                                  */
                             if (i + 1 < (this.m_cd.Length - 1) && !this.m_cd[i + 1].StartsWith("-"))
                             {
-                                mt.Turbulence.U = float.Parse(this.m_cd[i + 1]);
+                                mt.Turbulence.U = float.Parse(this.m_cd[i + 1], CultureInfo.InvariantCulture);
                                 i++;
                             }
                             if (i + 1 < (this.m_cd.Length - 1) && !this.m_cd[i + 1].StartsWith("-"))
                             {
-                                mt.Turbulence.V = float.Parse(this.m_cd[i + 1]);
+                                mt.Turbulence.V = float.Parse(this.m_cd[i + 1], CultureInfo.InvariantCulture);
                                 i++;
                             }
                             if (i + 1 < (this.m_cd.Length - 1) && !this.m_cd[i + 1].StartsWith("-"))
                             {
-                                mt.Turbulence.W = float.Parse(this.m_cd[i + 1]);
+                                mt.Turbulence.W = float.Parse(this.m_cd[i + 1], CultureInfo.InvariantCulture);
                                 i++;
                             }
                             break;

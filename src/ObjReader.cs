@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 
 namespace MideVan
@@ -247,14 +248,14 @@ namespace MideVan
       // Reference numbers are 1-based and counted per kind. The third "v" line gets 3, no matter
       // how many "vn" or "vt" lines come between.
       ov.ReferenceNumber = ++this.m_vn_v;
-      // Single.Parse uses the current culture and throws on bad text. The exception is not caught,
+      // Single.Parse reads the dot as decimal separator and throws on bad text. The exception is not caught,
       // so it leaves Read.
-      ov.X = Single.Parse(this.m_cd[1]);
-      ov.Y = Single.Parse(this.m_cd[2]);
-      ov.Z = Single.Parse(this.m_cd[3]);
+      ov.X = Single.Parse(this.m_cd[1], CultureInfo.InvariantCulture);
+      ov.Y = Single.Parse(this.m_cd[2], CultureInfo.InvariantCulture);
+      ov.Z = Single.Parse(this.m_cd[3], CultureInfo.InvariantCulture);
       if (this.m_cd.Length > 4)
       {
-        ov.W = Single.Parse(this.m_cd[4]);
+        ov.W = Single.Parse(this.m_cd[4], CultureInfo.InvariantCulture);
       }
       else
       {
@@ -273,11 +274,11 @@ namespace MideVan
       ObjPointVertex ovp = new ObjPointVertex();
       ovp.LineIndex = this.m_ci;
       ovp.ReferenceNumber = ++this.m_vn_vp;
-      ovp.U = Single.Parse(this.m_cd[1]);
-      ovp.V = Single.Parse(this.m_cd[2]);
+      ovp.U = Single.Parse(this.m_cd[1], CultureInfo.InvariantCulture);
+      ovp.V = Single.Parse(this.m_cd[2], CultureInfo.InvariantCulture);
       if (this.m_cd.Length > 3)
       {
-        ovp.W = Single.Parse(this.m_cd[3]);
+        ovp.W = Single.Parse(this.m_cd[3], CultureInfo.InvariantCulture);
       }
       else
       {
@@ -295,9 +296,9 @@ namespace MideVan
       ObjNormalVertex onv = new ObjNormalVertex();
       onv.LineIndex = this.m_ci;
       onv.ReferenceNumber = ++this.m_vn_vn;
-      onv.I = Single.Parse(this.m_cd[1]);
-      onv.J = Single.Parse(this.m_cd[2]);
-      onv.K = Single.Parse(this.m_cd[3]);
+      onv.I = Single.Parse(this.m_cd[1], CultureInfo.InvariantCulture);
+      onv.J = Single.Parse(this.m_cd[2], CultureInfo.InvariantCulture);
+      onv.K = Single.Parse(this.m_cd[3], CultureInfo.InvariantCulture);
       return onv;
     }
 
@@ -311,10 +312,10 @@ namespace MideVan
       ObjTextureVertex otv = new ObjTextureVertex();
       otv.LineIndex = this.m_ci;
       otv.ReferenceNumber = ++this.m_vn_vt;
-      otv.U = Single.Parse(this.m_cd[1]);
+      otv.U = Single.Parse(this.m_cd[1], CultureInfo.InvariantCulture);
       if (this.m_cd.Length > 2)
       {
-        otv.V = Single.Parse(this.m_cd[2]);
+        otv.V = Single.Parse(this.m_cd[2], CultureInfo.InvariantCulture);
       }
       else
       {
@@ -322,7 +323,7 @@ namespace MideVan
       }
       if (this.m_cd.Length > 3)
       {
-        otv.W = Single.Parse(this.m_cd[3]);
+        otv.W = Single.Parse(this.m_cd[3], CultureInfo.InvariantCulture);
       }
       else
       {
@@ -366,7 +367,7 @@ namespace MideVan
       {
         // The counts passed are those read up to this line, so they do not include vertices
         // defined later in the file.
-        otvr[i - 1] = ObjHelper.ParseOBJVertexTextureRef(this.m_cd[i], this.m_vn_vn, this.m_vn_vt);
+        otvr[i - 1] = ObjHelper.ParseOBJVertexTextureRef(this.m_cd[i], this.m_vn_v, this.m_vn_vt);
         if (ReferenceEquals(otvr[i - 1], null))
         {
           return null;
@@ -391,7 +392,7 @@ namespace MideVan
       OBJVertexTextureNormalRef[] otvn = new OBJVertexTextureNormalRef[this.m_cd.Length - 1];
       for (Int32 i = 1; i < this.m_cd.Length; i++)
       {
-        otvn[i - 1] = ObjHelper.ParseOBJVertexTextureNormalRef(this.m_cd[i], this.m_vn_vn, this.m_vn_vt, this.m_vn_vn);
+        otvn[i - 1] = ObjHelper.ParseOBJVertexTextureNormalRef(this.m_cd[i], this.m_vn_v, this.m_vn_vt, this.m_vn_vn);
         // One reference that fails to parse discards the whole face.
         if (ReferenceEquals(otvn[i - 1], null))
         {

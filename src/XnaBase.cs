@@ -2018,7 +2018,7 @@ namespace MideVan {
                try {
                   // A missing or unreadable file leaves the texture null, with no exception, and a
                   // later call tries again.
-                  using (FileStream fs = new FileStream(m_nf, FileMode.Open)) {
+                  using (FileStream fs = new FileStream(m_nf, FileMode.Open, FileAccess.Read)) {
                      //
                      m_t2d = Texture2D.FromStream(dev, fs);
                   }
@@ -2335,9 +2335,9 @@ namespace MideVan {
                //
                // file temporaneo
                string nf_fft = Path.GetTempFileName();
-               // GetTempFileName creates a .tmp file. Here its last three characters are replaced
-               // by the new extension, so the file actually written is a different, new path, and
-               // the .tmp file stays on disk.
+               // GetTempFileName creates a .tmp file. It is deleted, and its last three characters
+               // are replaced by the new extension, so the file written is a new path beside it.
+               File.Delete(nf_fft);
                nf_fft = nf_fft.Substring(0, nf_fft.Length - 3);
                nf_fft += "png";
                //
@@ -2359,6 +2359,7 @@ namespace MideVan {
                //
                // file temporaneo
                string nf_ffm = Path.GetTempFileName();
+               File.Delete(nf_ffm);
                nf_ffm = nf_ffm.Substring(0, nf_ffm.Length - 3);
                nf_ffm += "xml";
                //

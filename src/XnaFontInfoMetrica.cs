@@ -89,22 +89,26 @@ namespace MideVan
               Rectangle bb = Rectangle.Empty;
               while (!((xtr.NodeType == XmlNodeType.Element) && (xtr.LocalName == "x")))
               {
-                xtr.Read();
+                if (!xtr.Read())
+                  return false;
               }
               bb.X = XmlConvert.ToInt32(xtr.ReadElementContentAsString());
               while (!((xtr.NodeType == XmlNodeType.Element) && (xtr.LocalName == "y")))
               {
-                xtr.Read();
+                if (!xtr.Read())
+                  return false;
               }
               bb.Y = XmlConvert.ToInt32(xtr.ReadElementContentAsString());
               while (!((xtr.NodeType == XmlNodeType.Element) && (xtr.LocalName == "width")))
               {
-                xtr.Read();
+                if (!xtr.Read())
+                  return false;
               }
               bb.Width = XmlConvert.ToInt32(xtr.ReadElementContentAsString());
               while (!((xtr.NodeType == XmlNodeType.Element) && (xtr.LocalName == "height")))
               {
-                xtr.Read();
+                if (!xtr.Read())
+                  return false;
               }
               bb.Height = XmlConvert.ToInt32(xtr.ReadElementContentAsString());
               //we just add this character

@@ -244,7 +244,7 @@ namespace MideVan
 
     public override int GetHashCode()
     {
-      return base.GetHashCode();
+      return m_xmd.Count;
     }
 
     #endregion

@@ -277,14 +277,19 @@ namespace MideVan
 						// resolved path, so each name is loaded only once.
 						if (!m_tx.ContainsKey(m_tm[i].Materiale.Texture))
 						{
-							// A texture that fails to open stops the loop, and the exception is
-							// swallowed, so later textures are not loaded and their meshes draw
-							// untextured.
-							using (FileStream fs = new FileStream(nt, FileMode.Open))
+							// A texture that fails to open is skipped, and its meshes draw
+							// untextured; the later textures still load.
+							try
 							{
-								Texture2D tx = Texture2D.FromStream(dev, fs);
+								using (FileStream fs = new FileStream(nt, FileMode.Open, FileAccess.Read))
+								{
+									Texture2D tx = Texture2D.FromStream(dev, fs);
 
-								m_tx.Add(m_tm[i].Materiale.Texture, tx);
+									m_tx.Add(m_tm[i].Materiale.Texture, tx);
+								}
+							}
+							catch (Exception)
+							{
 							}
 						}
 					}

@@ -62,5 +62,11 @@ public class AvvioTest
             Assert.Equal(3 * 30, f.MisuraTesto("a" + Environment.NewLine + Environment.NewLine + "b").Y);
             r.DistruggiRisorse();
         }
+        // A metrics file that ends inside a character is refused, not read forever.
+        string m = Path.Combine(ObjTest.Cartella(), "m.xml");
+        File.WriteAllText(m, "<fontMetrics><character key=\"65\"><x>1</x><y>2</y></character></fontMetrics>");
+        System.Threading.Tasks.Task<bool> t = System.Threading.Tasks.Task.Run(() => new XnaFontInfoMetrica().Leggi(m));
+        Assert.True(t.Wait(5000));
+        Assert.False(t.Result);
     }
 }
