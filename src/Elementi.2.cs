@@ -136,7 +136,7 @@ namespace MideVan
 			if (m_is != oe.m_is) return false;
 			return true;
 		}
-		public override int GetHashCode() { return base.GetHashCode(); }
+		public override int GetHashCode() { return m_st.GetHashCode() ^ (m_is ?? String.Empty).GetHashCode(); }
 	}
 
 	#endregion

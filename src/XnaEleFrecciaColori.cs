@@ -301,9 +301,12 @@ namespace MideVan {
     }
     
     protected override BoundingSphere EleSferaCircoscritta(XnaRisorse ris) {
-      // The sphere encloses only tip and tail; the head's sideways extent, up to half the head
-      // length, can stick out of it.
-      return BoundingSphere.CreateFromPoints(new Vector3[] { XnaBase.RHPunto(m_p), XnaBase.RHPunto(m_c) });
+      // The sphere encloses tip and tail, and grows to reach the head's corners, half the head
+      // length off the axis at the head's base.
+      BoundingSphere bs = BoundingSphere.CreateFromPoints(new Vector3[] { XnaBase.RHPunto(m_p), XnaBase.RHPunto(m_c) });
+      double l = G3d.DistanzaPuntoPunto(m_p, m_c), cf = Math.Min(m_lf, l);
+      bs.Radius = Math.Max(bs.Radius, Convert.ToSingle(Math.Sqrt((0.5 * l - cf) * (0.5 * l - cf) + m_rlf * m_rlf * cf * cf)));
+      return bs;
     }
     
     protected override void EleOrdinaDistanza(Vector3 p, Vector3 v, XnaRisorse ris, out float d, out int ili) {

@@ -383,7 +383,7 @@ namespace MideVan
                 Single t = Convert.ToSingle((m_gy[i] - m_gymed) / (m_gymax - m_gymed));
                 return Color.Lerp(m_colmed, m_colmax, t);
             }
-            else if (m_gy[i] < 0)
+            else if (m_gy[i] < m_gymed)
             {
                 // t is the fraction of the distance from the median to the minimum. With med 0,
                 // min -8 and y -2, t is 0.25.
@@ -830,9 +830,9 @@ namespace MideVan
             G3dPunto npt;
             G3dPunto npt1;
             // Upper quad: it runs from the curve up to max when the field is at or above the
-            // median. When the field lies wholly below the median, it runs from the median up to
-            // max instead, because the area there hangs below the median.
-            if (y0 >= m_gymed || y1 >= m_gymed)
+            // median. When the field reaches below the median, it runs from the median up to max
+            // instead, because the area there hangs below the median.
+            if (y0 >= m_gymed && y1 >= m_gymed)
             {
                 npt = CalcolaPuntoGrafico(x0, y0, scx, scy);
                 npt1 = CalcolaPuntoGrafico(x1, y1, scx, scy);
@@ -869,7 +869,7 @@ namespace MideVan
                 Vector3.Zero, m_colsf));
             // Together the two quads leave uncovered exactly the strip between the curve and the
             // median, which is the strip filled by the chart mesh.
-            if (y0 <= m_gymed || y1 <= m_gymed)
+            if (y0 <= m_gymed && y1 <= m_gymed)
             {
                 npt = CalcolaPuntoGrafico(x1, y1, scx, scy);
                 npt1 = CalcolaPuntoGrafico(x0, y0, scx, scy);
@@ -933,9 +933,16 @@ namespace MideVan
             XnaRisorse ris, XnaBase.OpzDisegno opzd, BufferUsage usage)
         {
             DatiBuffer[] res = null;
-            // The background buffer comes before the chart buffer. Reordering is disabled, so this
+            double scx, scy;
+            CalcolaScala(out scx, out scy);
+            // With no usable scale there is nothing to draw, and no empty buffer is created. The
+            // background buffer comes before the chart buffer. Reordering is disabled, so this
             // order is the drawing order.
-            if (m_sf)
+            if (scx <= 0.0 || scy <= 0.0)
+            {
+                res = new DatiBuffer[0];
+            }
+            else if (m_sf)
             {
                 res = new DatiBuffer[2];
                 res[0] = CreaBufferSfondo(dev, opzd, usage);
@@ -1238,6 +1245,10 @@ namespace MideVan
                 return false;
             }
             if (m_colmin != other.m_colmin)
+            {
+                return false;
+            }
+            if (m_sf != other.m_sf || m_colsf != other.m_colsf)
             {
                 return false;
             }

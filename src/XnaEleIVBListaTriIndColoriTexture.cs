@@ -324,7 +324,7 @@ namespace MideVan
       Matrix m = EleIndVerCreaMatriceMondo();
       // t holds the smallest ray distance found so far. It stays null until some triangle is hit.
       double? t = null; // valore minimo completo (per la gestione dei due sensi del rettangolo...)
-      for (int i = 0; i < m_vi.Indici.Length; i += 3)
+      for (int i = 0; i + 2 < m_vi.Indici.Length; i += 3)
       {
         Vector3 v0 = Vector3.Transform(XnaBase.RHPunto(m_vi.Vertici[m_vi.Indici[i]]), m);
         Vector3 v1 = Vector3.Transform(XnaBase.RHPunto(m_vi.Vertici[m_vi.Indici[i+1]]), m);

@@ -273,8 +273,7 @@ namespace MideVan
             }
 
         /// <summary>
-        /// Equality compares the flags and geometry and then the base state; m_col is not part of
-        /// the comparison.
+        /// Equality compares the flags, colour and geometry and then the base state.
         /// </summary>
         public override bool Equals(object obj)
             {
@@ -288,6 +287,8 @@ namespace MideVan
             if (m_ab != zxc.m_ab)
                 return false;
             if (m_al != zxc.m_al)
+                return false;
+            if (m_col != zxc.m_col)
                 return false;
             if (!Object.Equals(m_pol0, zxc.m_pol0))
                 return false;

@@ -42,9 +42,8 @@ namespace MideVan
 		{
 			try
 			{
-				// Buffers are built WriteOnly, so ray hits below skip them and stop at the
-				// bounding-sphere test.
-				m_db = EleIndVerCreaDatiBuffer(dev, ris, opzd, BufferUsage.WriteOnly);
+				// Buffers are built readable, so ray hits below can test their triangles.
+				m_db = EleIndVerCreaDatiBuffer(dev, ris, opzd, BufferUsage.None);
 				// The sphere is computed after m_db is set, because the default implementation
 				// merges the sphere of each buffer.
 				m_bs = EleIndVerCalcolaSferaCircoscritta();
@@ -229,8 +228,8 @@ namespace MideVan
 				if (!XB.BCEstraiDati(m_db[i].BufVertexBuffer, m_db[i].BufIndexBuffer, out pt, out id)) continue;
 
 				// Indices are read three at a time as a triangle list, whatever PrimitiveType the
-				// buffer holds.
-				for (int ii = 0; ii < id.Length; ii += 3)
+				// buffer holds; leftover indices past the last whole triangle are not read.
+				for (int ii = 0; ii + 2 < id.Length; ii += 3)
 				{
 					Vector3 v0 = Vector3.Transform(pt[id[ii]], mm);
 					Vector3 v1 = Vector3.Transform(pt[id[ii + 1]], mm);

@@ -270,10 +270,10 @@ namespace MideVan
     public XnaEleTriColoreNormale(IList<G3dPunto> p, IList<Color> c, CullMode cm, bool ab, bool eb, string eis, XnaBase.EleStato st) :
       base(st, eis)
     {
-      // Vertices are read in consecutive groups of three, so cnt must be a multiple of 3. If the
-      // shorter list has 7 entries, the third pass reads p[7] and p[8] and writes past the end of
-      // m_v.
+      // Vertices are read in consecutive groups of three, so cnt is cut to a multiple of 3: if the
+      // shorter list has 7 entries, the seventh is left out.
       int cnt = Math.Min(p.Count, c.Count);
+      cnt -= cnt % 3;
       m_v = new XnaBase.VertexPositionNormalColor[cnt];
       for (int i = 0; i < cnt; i += 3)
       {
@@ -560,7 +560,7 @@ namespace MideVan
       }
       //ricerca triangoli
       double? minres = null;
-      for (int i = 0; i < m_v.Length; i += 3)
+      for (int i = 0; i + 2 < m_v.Length; i += 3)
       {
         //prova direttamente l'ig
         float? rest = XnaBase.IntersecaRaggioTriangolo(r, this.m_v[i].Position, this.m_v[i + 1].Position, this.m_v[i + 2].Position);

@@ -364,6 +364,10 @@ namespace MideVan
 
         protected override DatiBuffer[] EleIndVerCreaDatiBuffer(Microsoft.Xna.Framework.Graphics.GraphicsDevice dev, XnaRisorse ris, XnaBase.OpzDisegno opzd, Microsoft.Xna.Framework.Graphics.BufferUsage usage)
         {
+            // Without an outline there is no buffer to build.
+            if (object.ReferenceEquals(m_pol, null))
+                return new DatiBuffer[0];
+
             // With transparency on, the color is treated as non-premultiplied and converted, so
             // alpha also scales RGB as blending expects.
             Microsoft.Xna.Framework.Color c = m_ab ? Microsoft.Xna.Framework.Color.FromNonPremultiplied(m_col.ToVector4()) : m_col;

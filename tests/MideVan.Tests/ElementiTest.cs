@@ -76,6 +76,40 @@ public class ElementiTest
                 b.Dipingi();
                 Assert.Equal(t.Item1.InfoStringa, c.XnaRicercaInfo(200, 150, true));
             }
+
+            // Lists whose length is not a multiple of three keep their whole triangles.
+            G3dPunto[] p4 = { new G3dPunto(0, 0, 0), new G3dPunto(2, 0, 0), new G3dPunto(1, 2, 0), new G3dPunto(1, 1, 0) };
+            Color[] c4 = { Color.Red, Color.Green, Color.Blue, Color.Red };
+            G3dVettore[] n4 = { new G3dVettore(0, 0, 1), new G3dVettore(0, 0, 1), new G3dVettore(0, 0, 1), new G3dVettore(0, 0, 1) };
+            foreach (XnaElemento e in new XnaElemento[] { new XnaEleTriColoreNormale(p4, c4, CullMode.None, false, true, "tri4"), new XnaEleTriColoreNormale(p4, n4, c4, CullMode.None, false, true, "vertici4") })
+            {
+                c.XnaScenaSvuota();
+                c.XnaScenaAggiungi(e);
+                c.XnaVistaImposta(new G3dPunto(1, 0.75, 10), new G3dVettore(0, 0, -1), new G3dVettore(0, 1, 0));
+                b.Dipingi();
+                G3dPunto hp; string info;
+                Assert.True(c.XnaRicercaInfo(200, 150, false, true, 0.0001f, null, out hp, out info));
+                Assert.Equal(e.InfoStringa, info);
+            }
+
+            // Area chart: a value below a positive median blends toward the minimum colour, and the
+            // opaque background leaves the strip between the curve and the median to the chart.
+            Func<double[], double[], bool, XnaBase.VertexPositionNormalColor[]> vertici = (gy, lim, sf) =>
+            {
+                XnaEleGraficoAreaColori g = lim == null
+                    ? new XnaEleGraficoAreaColori(G3dPunto.Zero, new G3dVettore(4, 0, 0), new G3dVettore(0, 0, 2), new double[] { 0, 1, 2 }, gy, Color.Blue, Color.White, Color.Red, sf, Color.WhiteSmoke, false, false)
+                    : new XnaEleGraficoAreaColori(G3dPunto.Zero, new G3dVettore(4, 0, 0), new G3dVettore(0, 0, 2), new double[] { 0, 1, 2 }, gy, lim[0], lim[1], lim[2], Color.Blue, Color.White, Color.Red, sf, Color.WhiteSmoke, false, false);
+                c.XnaScenaSvuota();
+                c.XnaScenaAggiungi(g);
+                b.Dipingi();
+                VertexBuffer vb = ScenaTest.Campo<XnaEleIndVerBuffer<XnaBase.VertexPositionNormalColor>.DatiBuffer[]>(g, "m_db")[0].BufVertexBuffer;
+                XnaBase.VertexPositionNormalColor[] v = new XnaBase.VertexPositionNormalColor[vb.VertexCount];
+                vb.GetData(0, v, 0, v.Length);
+                return v;
+            };
+            Assert.Equal(Color.Lerp(Color.White, Color.Blue, 0.5f), vertici(new double[] { 0, 1, 4 }, new double[] { 0, 2, 4 }, false)[3].Color);
+            Assert.Equal(XnaBase.RHPunto(new G3dPunto(2, 0, 2)), vertici(new double[] { 0, -2, -4 }, null, true)[1].Position);
+            Assert.Equal(XnaBase.RHPunto(new G3dPunto(2, 0, 0)), vertici(new double[] { 0, 2, 4 }, null, true)[6].Position);
         }
     }
 

@@ -192,6 +192,10 @@ public class InputTest
             Assert.True(c.XnaRicercaInfo(200, 150, true, true, 0.0001f, null, out pi, out info));
             Assert.Equal("davanti", info);
             Assert.True(G3d.DistanzaPuntoPunto(pi, new G3dPunto(0, -1, 0)) < 0.01);
+            // Without cc the sphere's own triangles are hit.
+            Assert.True(c.XnaRicercaInfo(200, 150, false, true, 0.0001f, null, out pi, out info));
+            Assert.Equal("davanti", info);
+            Assert.True(G3d.DistanzaPuntoPunto(pi, new G3dPunto(0, -1, 0)) < 0.05, pi.y.ToString());
             Assert.True(c.XnaRicercaInfo(200, 150, true, true, 0.0001f, e => e.InfoStringa != "davanti", out pi, out info));
             Assert.Equal("dietro", info);
             Assert.True(G3d.DistanzaPuntoPunto(pi, new G3dPunto(0, 9, 0)) < 0.01);
