@@ -1684,8 +1684,9 @@ namespace MideVan
         private XnaEleGraficoAreaColori Grafico(G3dPunto pa, G3dVettore dx, G3dVettore dy, double[] pun, double[] val, double cvn, double cvp, Color colp, Color coln, bool ab)
         {
             // Without proportions each diagram fills the height with its own range; with them every
-            // diagram of a component spans the range that its scale factors give.
-            if (!this.m_dim_gso) {
+            // diagram of a component spans the range that its scale factors give. An all-zero
+            // diagram keeps its own empty range, and so draws nothing, as before.
+            if (!this.m_dim_gso || Array.TrueForAll(val, v => v == 0.0)) {
                 return new XnaEleGraficoAreaColori(pa, dx, dy, pun, val, colp, Color.White, coln, true, this.m_sol_sfe, true, ab);
             }
 
