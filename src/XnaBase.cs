@@ -2,11 +2,9 @@ using System;
 using System.IO;
 using System.Text;
 using System.Reflection;
-using System.Xml.Serialization;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using MideVan;
 
 namespace MideVan {
    /// <summary>
@@ -1231,13 +1229,13 @@ namespace MideVan {
             // Centre alignment moves left by half the width; right alignment moves left by the
             // full width.
             case G2d.AllinOriz.Centrale: { osc.X -= d.X / 2.0f; } break;
-            case G2d.AllinOriz.Destra: { osc.X -= d.X / 1.0f; } break;
+            case G2d.AllinOriz.Destra: { osc.X -= d.X; } break;
          }
          //
          switch (all.AllinVe) {
             case G2d.AllinVert.Centrale: { osc.Y -= d.Y / 2.0f; } break;
             // Superiore moves up by the full height; any other vertical value leaves Y unchanged.
-            case G2d.AllinVert.Superiore: { osc.Y -= d.Y / 1.0f; } break;
+            case G2d.AllinVert.Superiore: { osc.Y -= d.Y; } break;
          }
          //
          try {
@@ -1271,7 +1269,7 @@ namespace MideVan {
       /// <summary>
       /// Proietta un punto nello spazio schermo
       /// </summary>
-      /// <param name="vp">voewport</param>
+      /// <param name="vp">viewport</param>
       /// <param name="iem">oggetto matrice di effetto</param>
       /// <param name="p">punto</param>
       /// <returns>punto</returns>
@@ -1294,7 +1292,7 @@ namespace MideVan {
       /// <summary>
       /// Proietta un punto dallo spazio schermo
       /// </summary>
-      /// <param name="vp">voewport</param>
+      /// <param name="vp">viewport</param>
       /// <param name="iem">oggetto matrice di effetto</param>
       /// <param name="p">punto</param>
       /// <returns>punto</returns>
@@ -1318,7 +1316,7 @@ namespace MideVan {
       /// <summary>
       /// Determina il versore corrispondente al punto proiettato in mondo
       /// </summary>
-      /// <param name="vp">voewport</param>
+      /// <param name="vp">viewport</param>
       /// <param name="iem">oggetto matrice di effetto</param>
       /// <param name="p">punto</param>
       /// <returns>vettore</returns>
@@ -1387,7 +1385,7 @@ namespace MideVan {
          float determinant;
          Vector3.Dot(ref edge1, ref directionCrossEdge2, out determinant);
          //
-         if (determinant > -1e-45f && determinant < float.Epsilon) {
+         if (determinant > -float.Epsilon && determinant < float.Epsilon) {
             //
             return null;
          }
@@ -1727,7 +1725,7 @@ namespace MideVan {
          //
          #endregion
          //
-         #region Proprietа
+         #region Proprietà
          //
          internal float V0 { get { return m_v0; } set { m_v0 = value; } }
          internal float V1 { get { return m_v1; } set { m_v1 = value; } }
@@ -1809,13 +1807,13 @@ namespace MideVan {
          }
          #endregion
          //
-         #region Proprietа
+         #region Proprietà
          /// <summary>
-         /// Prima estremithа
+         /// Prima estremità
          /// </summary>
          public Color Colore0 { get { return m_c0; } set { m_c0 = value; } }
          /// <summary>
-         /// Seconda estremithа
+         /// Seconda estremità
          /// </summary>
          public Color Colore1 { get { return m_c1; } set { m_c1 = value; } }
          /// <summary>
@@ -1906,7 +1904,7 @@ namespace MideVan {
          }
          #endregion
          //
-         #region Proprietа
+         #region Proprietà
          /// <summary>
          /// Versore
          /// </summary>
@@ -1999,9 +1997,9 @@ namespace MideVan {
          }
          #endregion
          //
-         #region Proprietа
+         #region Proprietà
          //
-         internal string NomeFle { get { return m_nf; } set { m_nf = value; } }
+         internal string NomeFile { get { return m_nf; } set { m_nf = value; } }
          internal Texture2D Texture { get { return m_t2d; } }
          //
          #endregion

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace MideVan
 {
 	/// <summary>
-	/// Simple service provider contaner.
+	/// Simple service provider container.
 	/// </summary>
     public sealed class XnaServiceContainer: IServiceProvider
     {
