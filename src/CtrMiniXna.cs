@@ -689,8 +689,8 @@ namespace MideVan
         return false;
         }
       //
-      Vector3 pr = XnaBase.ProiettaDaSchermoAMondo(m_eff.GraphicsDevice.Viewport, m_eff, new Vector2((float)x0pix, (float)y0pix));
-      Vector3 vr = XnaBase.VersoreMondoDaSchermo(m_eff.GraphicsDevice.Viewport, m_eff, new Vector2((float)x0pix, (float)y0pix));
+      Vector3 pr = XnaBase.ProiettaDaSchermoAMondo(m_eff.GraphicsDevice.Viewport, m_eff, new Vector2(x0pix, y0pix));
+      Vector3 vr = XnaBase.VersoreMondoDaSchermo(m_eff.GraphicsDevice.Viewport, m_eff, new Vector2(x0pix, y0pix));
       Ray r = new Ray(pr, vr);
       return m_sce.IntersecaRaggio(r, cc, vic, toll, pred, out pi, out ie);
       }
@@ -699,7 +699,7 @@ namespace MideVan
       Vector3 pi0 = Vector3.Zero;
       if (CalcolaIntersezioneRaggio(x0pix, y0pix, cc, vic, toll, pred, out pi0, out ie))
         {
-        pi = XnaBase.PuntoDaSchermo(pi0);
+        pi = XnaBase.RHPunto(pi0);
         return true;
         }
       //
@@ -720,7 +720,7 @@ namespace MideVan
       return true;
       }
     /// <summary>
-    /// This is documented in XnaControl class.
+    /// This is documented in XnaGraphicsDeviceControl.
     /// </summary>
     protected override int ViewportMargins
       {

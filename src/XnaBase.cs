@@ -1332,15 +1332,6 @@ namespace MideVan {
          return v;
       }
       /// <summary>
-      /// Determina il punto corrispondente di una proiezione in Xna
-      /// </summary>
-      /// <param name="pi">proiezione xna</param>
-      /// <returns>punto</returns>
-      internal static G3dPunto PuntoDaSchermo(Vector3 pi) {
-         //
-         return XnaBase.RHPunto(pi);
-      }
-      /// <summary>
       /// Calcola i dati di un raggio - XNA - 
       /// </summary>
       /// <param name="x0pix">coordinata x in pixel schermo</param>
