@@ -311,7 +311,7 @@ namespace MideVan {
 		internal void TraslaAlto(float s) {
 			m_pos += m_asu * s;
 		}
-		internal void TraslaAlto(XnaBase.AsseCamera ac, float s) {
+		internal void Trasla(XnaBase.AsseCamera ac, float s) {
 			switch (ac) {
 			case XnaBase.AsseCamera.Sguardo:
 				TraslaSguardo(s);
@@ -340,10 +340,10 @@ namespace MideVan {
 		/// the width and height.
 		/// </summary>
 		internal void TraslaOttimizza(Viewport vp, Vector3 c, float r) {
-			float sx,ix,@is,ii;
+			float sx,ix,sy,iy;
 			Matrix mp = MatriceProiezione(vp);
-			XnaBase.PuntoProiezioneDaSchermo(ref mp, vp, vp.X, vp.Y + vp.Height, out ix, out ii);
-			XnaBase.PuntoProiezioneDaSchermo(ref mp, vp, vp.X + vp.Width, vp.Y, out sx, out @is);
+			XnaBase.PuntoProiezioneDaSchermo(ref mp, vp, vp.X, vp.Y + vp.Height, out ix, out iy);
+			XnaBase.PuntoProiezioneDaSchermo(ref mp, vp, vp.X + vp.Width, vp.Y, out sx, out sy);
 			float delta = 1;
 			switch (m_tp) {
 			case XnaBase.TipoProiezione.Ortogonale: {
@@ -353,7 +353,7 @@ namespace MideVan {
 				break;
 			}
 			case XnaBase.TipoProiezione.Prospettica: {
-				float dh = @is - ii;
+				float dh = sy - iy;
 					float dw = sx - ix;
 					delta = 2 * r / MathHelper.Min(dw, dh);
 					break;
@@ -395,7 +395,7 @@ namespace MideVan {
 			m_adx = Vector3.Transform(m_adx, mat);
 			m_aob = Vector3.Transform(m_aob, mat);
 		}
-		internal void RuotaAlto(XnaBase.AsseCamera ac, float a) {
+		internal void Ruota(XnaBase.AsseCamera ac, float a) {
 			switch (ac) {
 			case XnaBase.AsseCamera.Sguardo:
 				RuotaSguardo(a);
