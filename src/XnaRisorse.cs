@@ -1,21 +1,10 @@
 using System;
-using Shared = Microsoft.Xna.Framework.Content;
-
-#region
-
 using System.IO;
 using System.Collections.Generic;
 using System.Diagnostics;
-
-#endregion
-
-#region
-
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-
-#endregion
 
 namespace MideVan
 {
