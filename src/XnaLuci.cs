@@ -4,11 +4,6 @@ using Microsoft.Xna.Framework.Graphics;
 
 namespace MideVan
 {
-// public class XnaLuci
-//
-// public LuceDirezionale
-//
-
 // XnaLuci
 public sealed class XnaLuci
 {
