@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Concurrent;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
@@ -123,8 +122,7 @@ namespace MideVan
                 // XNA uses row vectors, so the left matrix acts first: scale, then rotation, then
                 // translation. Swapping the order would rotate or scale the translation offset as
                 // well.
-                Matrix m = (ms * mr) * mt;
-                return m;
+                return (ms * mr) * mt;
             }
             /// <summary>
             /// Confronta scala, rotazione e traslazione con un altro oggetto srt.
@@ -710,9 +708,7 @@ namespace MideVan
             {
                 return false;
             }
-            // Depends on how ColoreCangiante defines equality. Without an override this compares
-            // references, and since every label builds its own instance, two labels would never be
-            // equal.
+            // ColoreCangiante compares its two colours and its animation state.
             if (!object.Equals(m_ct, e.m_ct))
             {
                 return false;
