@@ -1,24 +1,6 @@
 using System;
-
-#region
-
-
-#endregion
-
-#region
-
-using XnaBase = MideVan.XnaBase;
-using System.Windows.Forms;
-
-#endregion
-
-#region
-
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Content;
-using Mxg = Microsoft.Xna.Framework.Graphics;
-
-#endregion
+using Microsoft.Xna.Framework.Graphics;
 
 namespace MideVan
 {
@@ -31,10 +13,10 @@ namespace MideVan
     {
         protected abstract bool ModOpaco();
         protected abstract BoundingSphere ModSferaCircoscritta();
-        protected abstract void ModInizializza(Mxg.GraphicsDevice dev, XnaBase.OpzDisegno opzd);
-        protected abstract void ModCreaRisorse(Mxg.GraphicsDevice dev, XnaBase.OpzDisegno opzd);
+        protected abstract void ModInizializza(GraphicsDevice dev, XnaBase.OpzDisegno opzd);
+        protected abstract void ModCreaRisorse(GraphicsDevice dev, XnaBase.OpzDisegno opzd);
         protected abstract void ModDistruggiRisorse();
-        protected abstract void ModDisegna2D(Mxg.SpriteBatch sb, XnaEffetti eff, XnaRisorse ris, XnaBase.OpzDisegno opzd);
+        protected abstract void ModDisegna2D(SpriteBatch sb, XnaEffetti eff, XnaRisorse ris, XnaBase.OpzDisegno opzd);
         protected abstract void ModDisegna3D(XnaEffetti eff, XnaRisorse ris, float mal, XnaBase.OpzDisegno opzd);
         protected abstract bool ModIntersecaRaggio(Ray r, Matrix m, out Vector3 pi);
         // pubblica inizializzatori
@@ -76,12 +58,12 @@ namespace MideVan
 
         // pubblica risorse
 
-        internal void Inizializza(Mxg.GraphicsDevice dev, XnaBase.OpzDisegno opzd)
+        internal void Inizializza(GraphicsDevice dev, XnaBase.OpzDisegno opzd)
         {
             ModInizializza(dev, opzd);
         }
 
-        internal void CreaRisorse(Mxg.GraphicsDevice dev, XnaBase.OpzDisegno opzd)
+        internal void CreaRisorse(GraphicsDevice dev, XnaBase.OpzDisegno opzd)
         {
             ModCreaRisorse(dev, opzd);
         }
@@ -93,7 +75,7 @@ namespace MideVan
 
         // pubblica disegna
 
-        public void Disegna2D(Mxg.SpriteBatch sb, XnaEffetti eff, XnaRisorse ris, XnaBase.OpzDisegno opzd)
+        public void Disegna2D(SpriteBatch sb, XnaEffetti eff, XnaRisorse ris, XnaBase.OpzDisegno opzd)
         {
             ModDisegna2D(sb, eff, ris, opzd);
         }
