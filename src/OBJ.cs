@@ -396,7 +396,7 @@ namespace MideVan
 			m_v_vt = new List<ObjTextureVertex>(e.m_v_vt.Count);
 			for (int i = 0; i < e.m_v_vt.Count; ++i)
 				m_v_vt.Add(new ObjTextureVertex(e.m_v_vt[i]));
-			// ObjPoint clss
+			// ObjPoint class
 			m_e_p = new List<ObjPoint>(e.m_e_p.Count);
 			for (int i = 0; i < e.m_e_p.Count; ++i)
 				m_e_p.Add(new ObjPoint(e.m_e_p[i]));
@@ -482,8 +482,7 @@ namespace MideVan
 			{
 			// Returns the first material whose name matches exactly, with case sensitivity, or
 			// null if none matches.
-			Predicate<ObjMaterial> f = m => m.Name == name;
-			return m_mt.Find(f);
+			return m_mt.Find(m => m.Name == name);
 			}
 
 		/// <summary>

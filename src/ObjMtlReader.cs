@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 
-using MideVan;
-
 namespace MideVan
 {
     /// <summary>
@@ -21,7 +19,7 @@ namespace MideVan
         /// Tokens of the line being processed. The keyword is at index 0.
         /// </summary>
         private string[] m_cd;
-        private List<MideVan.ObjMaterial> m_mtl;
+        private List<ObjMaterial> m_mtl;
 
         #endregion
 
@@ -53,7 +51,7 @@ namespace MideVan
         /// Every call starts a new list, so materials from an earlier call are not kept. A stream
         /// with no newmtl line gives an empty array.
         /// </summary>
-        internal MideVan.ObjMaterial[] Read()
+        internal ObjMaterial[] Read()
         {
             /*
              * Resetto le variabili locali
