@@ -122,7 +122,7 @@ namespace MideVan
             if (m_nv > 0)
             {
                 // For example, m_nv = 6 gives a step of PI/3, which is 60 degrees.
-                alfagiro = (2 * Math.PI) / (double)m_nv;
+                alfagiro = (2 * Math.PI) / m_nv;
             }
 
             // Both offsets share the same direction vN0 and differ only in length. The i-th point
@@ -309,7 +309,7 @@ namespace MideVan
 
         public override bool Equals(object obj)
         {
-            if ((object)obj == null)
+            if (obj == null)
             {
                 return false;
             }

@@ -1,5 +1,4 @@
 using System;
-using XnaBase = MideVan.XnaBase;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

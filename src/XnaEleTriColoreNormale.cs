@@ -526,7 +526,7 @@ namespace MideVan
       // d is the distance along v from p to the sphere centre. Centres at or behind p get
       // +infinity, so they sort last.
       float l = Vector3.Dot(v, vCentro - p);
-      if ((double)(l) <= 0)
+      if (l <= 0)
       {
         d = float.PositiveInfinity;
       }
