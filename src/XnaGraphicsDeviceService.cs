@@ -1,5 +1,7 @@
 using System;
 using System.Threading;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 
 namespace MideVan
 {
@@ -11,7 +13,7 @@ namespace MideVan
     /// interface, which provides notification events for when the device is reset
     /// or disposed.
     /// </summary>
-    public sealed class XnaGraphicsDeviceService : Microsoft.Xna.Framework.Graphics.IGraphicsDeviceService
+    public sealed class XnaGraphicsDeviceService : IGraphicsDeviceService
     {
         #region Variabili d'istanza
 
@@ -20,8 +22,8 @@ namespace MideVan
         // We count how many times AddRef was called.
         static int s_referenceCount;
 
-        Microsoft.Xna.Framework.Graphics.GraphicsDevice m_graphicsDevice = null;
-        Microsoft.Xna.Framework.Graphics.PresentationParameters m_parameters;
+        GraphicsDevice m_graphicsDevice = null;
+        PresentationParameters m_parameters;
 
         #endregion
 
@@ -42,15 +44,15 @@ namespace MideVan
         /// </summary>
         XnaGraphicsDeviceService(IntPtr windowHandle, int width, int height)
         {
-            m_parameters = new Microsoft.Xna.Framework.Graphics.PresentationParameters();
+            m_parameters = new PresentationParameters();
             // A zero size, as from a minimized or not yet laid out control, is raised to 1 so the
             // back buffer never has a zero dimension.
             m_parameters.BackBufferWidth = Math.Max(width, 1);
             m_parameters.BackBufferHeight = Math.Max(height, 1);
-            m_parameters.BackBufferFormat = Microsoft.Xna.Framework.Graphics.SurfaceFormat.Color;
-            m_parameters.DepthStencilFormat = Microsoft.Xna.Framework.Graphics.DepthFormat.Depth24;
+            m_parameters.BackBufferFormat = SurfaceFormat.Color;
+            m_parameters.DepthStencilFormat = DepthFormat.Depth24;
             m_parameters.DeviceWindowHandle = windowHandle;
-            m_parameters.PresentationInterval = Microsoft.Xna.Framework.Graphics.PresentInterval.Default;
+            m_parameters.PresentationInterval = PresentInterval.Default;
             m_parameters.IsFullScreen = false;
             // Two samples per pixel smooth polygon edges and borders; ResetDevice can change this
             // through its msc argument.
@@ -62,15 +64,15 @@ namespace MideVan
             // The device is created with XnaBase.ProfiloTipo; the default adapter is tried first,
             // then the first adapter that supports the profile, so a multi-adapter machine still
             // gets a device when the default one lacks it.
-            if (Microsoft.Xna.Framework.Graphics.GraphicsAdapter.DefaultAdapter.IsProfileSupported(XnaBase.ProfiloTipo))
-                m_graphicsDevice = new Microsoft.Xna.Framework.Graphics.GraphicsDevice(Microsoft.Xna.Framework.Graphics.GraphicsAdapter.DefaultAdapter, XnaBase.ProfiloTipo, m_parameters);
+            if (GraphicsAdapter.DefaultAdapter.IsProfileSupported(XnaBase.ProfiloTipo))
+                m_graphicsDevice = new GraphicsDevice(GraphicsAdapter.DefaultAdapter, XnaBase.ProfiloTipo, m_parameters);
             else
             {
-                foreach (Microsoft.Xna.Framework.Graphics.GraphicsAdapter a in Microsoft.Xna.Framework.Graphics.GraphicsAdapter.Adapters)
+                foreach (GraphicsAdapter a in GraphicsAdapter.Adapters)
                 {
                     if (a.IsProfileSupported(XnaBase.ProfiloTipo))
                     {
-                        m_graphicsDevice = new Microsoft.Xna.Framework.Graphics.GraphicsDevice(a, XnaBase.ProfiloTipo, m_parameters);
+                        m_graphicsDevice = new GraphicsDevice(a, XnaBase.ProfiloTipo, m_parameters);
                         break;
                     }
                 }
@@ -79,7 +81,7 @@ namespace MideVan
             // When no adapter reports support, creation is still attempted on the default adapter,
             // so the GraphicsDevice constructor, not this class, reports the failure.
             if (object.ReferenceEquals(m_graphicsDevice, null))
-                m_graphicsDevice = new Microsoft.Xna.Framework.Graphics.GraphicsDevice(Microsoft.Xna.Framework.Graphics.GraphicsAdapter.DefaultAdapter, XnaBase.ProfiloTipo, m_parameters);
+                m_graphicsDevice = new GraphicsDevice(GraphicsAdapter.DefaultAdapter, XnaBase.ProfiloTipo, m_parameters);
         }
 
         /// <summary>
@@ -136,7 +138,7 @@ namespace MideVan
         /// <summary>
         /// Same as the size-only overload, but resets the device onto the given adapter.
         /// </summary>
-        public void ResetDevice(int width, int height, Microsoft.Xna.Framework.Graphics.GraphicsAdapter ga)
+        public void ResetDevice(int width, int height, GraphicsAdapter ga)
         {
             ResetDevice(width, height, null, null, null, null, null, null, ga);
         }
@@ -145,7 +147,7 @@ namespace MideVan
         /// Null arguments keep the current setting; a null adapter resets on the device's current
         /// adapter.
         /// </summary>
-        public void ResetDevice(int width, int height, Microsoft.Xna.Framework.Graphics.SurfaceFormat? bbf, Microsoft.Xna.Framework.Graphics.DepthFormat? dsf, Microsoft.Xna.Framework.Graphics.PresentInterval? pi, int? msc, Microsoft.Xna.Framework.DisplayOrientation? dor, Microsoft.Xna.Framework.Graphics.RenderTargetUsage? rtu, Microsoft.Xna.Framework.Graphics.GraphicsAdapter ga)
+        public void ResetDevice(int width, int height, SurfaceFormat? bbf, DepthFormat? dsf, PresentInterval? pi, int? msc, DisplayOrientation? dor, RenderTargetUsage? rtu, GraphicsAdapter ga)
         {
             // DeviceResetting is raised before any parameter changes and DeviceReset only after
             // Reset returns, so if Reset throws, listeners never see DeviceReset.
@@ -192,7 +194,7 @@ namespace MideVan
         /// <summary>
         /// Gets the current graphics device.
         /// </summary>
-        public Microsoft.Xna.Framework.Graphics.GraphicsDevice GraphicsDevice
+        public GraphicsDevice GraphicsDevice
         {
             // Null before the first AddRef and after the last Release.
             get { return m_graphicsDevice; }
@@ -214,7 +216,7 @@ namespace MideVan
         /// </summary>
         private G3dPolilinea m_pol;
         private int[] m_ind;
-        private Microsoft.Xna.Framework.Color m_col;
+        private Color m_col;
         private bool m_eb;
         private bool m_ab;
         private bool m_al;
@@ -317,22 +319,22 @@ namespace MideVan
         #region Metodi
 
         public XnaEleIVBPoligono3dColori()
-            : this(null, Microsoft.Xna.Framework.Color.CornflowerBlue, false, false)
+            : this(null, Color.CornflowerBlue, false, false)
         { }
 
-        public XnaEleIVBPoligono3dColori(G3dPolilinea pol, Microsoft.Xna.Framework.Color col, bool eb, bool ab)
+        public XnaEleIVBPoligono3dColori(G3dPolilinea pol, Color col, bool eb, bool ab)
             : this(pol, col, eb, ab, string.Empty)
         { }
 
-        public XnaEleIVBPoligono3dColori(G3dPolilinea pol, Microsoft.Xna.Framework.Color col, bool eb, bool ab, string eis)
+        public XnaEleIVBPoligono3dColori(G3dPolilinea pol, Color col, bool eb, bool ab, string eis)
             : this(pol, col, eb, ab, true, eis)
         { }
 
-        public XnaEleIVBPoligono3dColori(G3dPolilinea pol, Microsoft.Xna.Framework.Color col, bool eb, bool ab, bool al, string eis)
+        public XnaEleIVBPoligono3dColori(G3dPolilinea pol, Color col, bool eb, bool ab, bool al, string eis)
             : this(pol, col, eb, ab, al, eis, XnaBase.EleStato.Nessuno)
         { }
 
-        public XnaEleIVBPoligono3dColori(G3dPolilinea pol, Microsoft.Xna.Framework.Color col, bool eb, bool ab, bool al, string eis, XnaBase.EleStato st)
+        public XnaEleIVBPoligono3dColori(G3dPolilinea pol, Color col, bool eb, bool ab, bool al, string eis, XnaBase.EleStato st)
             : base(eis, st)
         {
             m_pol = pol;
@@ -362,7 +364,7 @@ namespace MideVan
             m_al = xe.m_al;
         }
 
-        protected override DatiBuffer[] EleIndVerCreaDatiBuffer(Microsoft.Xna.Framework.Graphics.GraphicsDevice dev, XnaRisorse ris, XnaBase.OpzDisegno opzd, Microsoft.Xna.Framework.Graphics.BufferUsage usage)
+        protected override DatiBuffer[] EleIndVerCreaDatiBuffer(GraphicsDevice dev, XnaRisorse ris, XnaBase.OpzDisegno opzd, BufferUsage usage)
         {
             // Without an outline there is no buffer to build.
             if (object.ReferenceEquals(m_pol, null))
@@ -370,9 +372,9 @@ namespace MideVan
 
             // With transparency on, the color is treated as non-premultiplied and converted, so
             // alpha also scales RGB as blending expects.
-            Microsoft.Xna.Framework.Color c = m_ab ? Microsoft.Xna.Framework.Color.FromNonPremultiplied(m_col.ToVector4()) : m_col;
-            Microsoft.Xna.Framework.Graphics.VertexBuffer v;
-            Microsoft.Xna.Framework.Graphics.IndexBuffer i;
+            Color c = m_ab ? Color.FromNonPremultiplied(m_col.ToVector4()) : m_col;
+            VertexBuffer v;
+            IndexBuffer i;
             int NumVer;
             int NumTri;
 
@@ -380,7 +382,7 @@ namespace MideVan
 
             DatiBuffer[] db = new DatiBuffer[1];
             db[0] = new DatiBuffer();
-            db[0].PrimitiveType = Microsoft.Xna.Framework.Graphics.PrimitiveType.TriangleList;
+            db[0].PrimitiveType = PrimitiveType.TriangleList;
             db[0].BaseVertex = 0;
             db[0].MinVertexIndex = 0;
             db[0].NumVertices = NumVer;
@@ -391,7 +393,7 @@ namespace MideVan
             
             // All outline vertices, including a repeated closing one, go into the bounding sphere,
             // converted with RHPunto like the drawn vertices.
-            Microsoft.Xna.Framework.Vector3[] aggVer = new Microsoft.Xna.Framework.Vector3[m_pol.NumVertici];
+            Vector3[] aggVer = new Vector3[m_pol.NumVertici];
             for (int j = 0; j < m_pol.NumVertici; ++j)
                 aggVer[j] = XnaBase.RHPunto(m_pol[j]);
             db[0].BoundingSphere = XnaBase.CalcolaSferaCircoscrittaBubble(aggVer, true);
@@ -403,9 +405,9 @@ namespace MideVan
         /// <summary>
         /// Vertices are already in world coordinates, so no transform is applied.
         /// </summary>
-        protected override Microsoft.Xna.Framework.Matrix EleIndVerCreaMatriceMondo()
+        protected override Matrix EleIndVerCreaMatriceMondo()
         {
-            return Microsoft.Xna.Framework.Matrix.Identity;
+            return Matrix.Identity;
         }
 
         /// <summary>
@@ -416,10 +418,10 @@ namespace MideVan
             return false;
         }
 
-        protected override Microsoft.Xna.Framework.Graphics.Effect EleIndImpostaEffetto(XnaEffetti eff, XnaRisorse ris, XnaBase.OpzDisegno opzd, int ind, string id)
+        protected override Effect EleIndImpostaEffetto(XnaEffetti eff, XnaRisorse ris, XnaBase.OpzDisegno opzd, int ind, string id)
         {
             // Culling is off so the polygon shows from both sides regardless of vertex winding.
-            return eff.EffVertexColor(m_ab, m_al, Microsoft.Xna.Framework.Graphics.CullMode.None);
+            return eff.EffVertexColor(m_ab, m_al, CullMode.None);
         }
 
         /// <summary>
@@ -444,10 +446,10 @@ namespace MideVan
             {
                 // One extra slot repeats the first vertex so the line strip closes back to the
                 // start; an outline already closed gets its first point twice.
-                Microsoft.Xna.Framework.Graphics.VertexPositionColor[] aggVer = new Microsoft.Xna.Framework.Graphics.VertexPositionColor[m_pol.NumVertici + 1];
+                VertexPositionColor[] aggVer = new VertexPositionColor[m_pol.NumVertici + 1];
 
                 for (int i = 0; i < m_pol.NumVertici; ++i)
-                    aggVer[i] = new Microsoft.Xna.Framework.Graphics.VertexPositionColor(XnaBase.RHPunto(m_pol[i]), opzd.ColoreBordo(m_col));
+                    aggVer[i] = new VertexPositionColor(XnaBase.RHPunto(m_pol[i]), opzd.ColoreBordo(m_col));
 
                 aggVer[aggVer.Length - 1] = aggVer[0];
 
@@ -511,8 +513,8 @@ namespace MideVan
         /// always uses these stored values and ignores the drawing options.
         /// </summary>
         private float m_cat;
-        private Microsoft.Xna.Framework.Color m_ct;
-        private Microsoft.Xna.Framework.Color m_cs;
+        private Color m_ct;
+        private Color m_cs;
 
         #endregion
 
@@ -526,18 +528,18 @@ namespace MideVan
         /// Defaults are centered alignment, black text on a WhiteSmoke background.
         /// </summary>
         public XnaEleTesto2D(G3dPunto p, string t, float cat)
-            : this(p, t, G2d.Allineamento.Centrato, cat, Microsoft.Xna.Framework.Color.Black, Microsoft.Xna.Framework.Color.WhiteSmoke)
+            : this(p, t, G2d.Allineamento.Centrato, cat, Color.Black, Color.WhiteSmoke)
         { }
 
         public XnaEleTesto2D(G3dPunto p, string t, float cat, string eis)
-            : this(p, t, G2d.Allineamento.Centrato, cat, Microsoft.Xna.Framework.Color.Black, Microsoft.Xna.Framework.Color.WhiteSmoke, eis)
+            : this(p, t, G2d.Allineamento.Centrato, cat, Color.Black, Color.WhiteSmoke, eis)
         { }
 
-        public XnaEleTesto2D(G3dPunto p, string t, G2d.Allineamento a, float cat, Microsoft.Xna.Framework.Color ct, Microsoft.Xna.Framework.Color cs)
+        public XnaEleTesto2D(G3dPunto p, string t, G2d.Allineamento a, float cat, Color ct, Color cs)
             : this(p, t, a, cat, ct, cs, string.Empty)
         { }
 
-        public XnaEleTesto2D(G3dPunto p, string t, G2d.Allineamento a, float cat, Microsoft.Xna.Framework.Color ct, Microsoft.Xna.Framework.Color cs, string eis)
+        public XnaEleTesto2D(G3dPunto p, string t, G2d.Allineamento a, float cat, Color ct, Color cs, string eis)
             : base(p, t, a, eis)
         {
             m_cat = cat;
@@ -563,13 +565,13 @@ namespace MideVan
             set { m_cat = value; }
         }
 
-        public Microsoft.Xna.Framework.Color ColoreTesto
+        public Color ColoreTesto
         {
             get { return m_ct; }
             set { m_ct = value; }
         }
 
-        public Microsoft.Xna.Framework.Color ColoreSfondoTesto
+        public Color ColoreSfondoTesto
         {
             get { return m_cs; }
             set { m_cs = value; }
@@ -584,12 +586,12 @@ namespace MideVan
             return m_cat;
         }
 
-        protected override Microsoft.Xna.Framework.Color DisegnoColoreTesto(XnaBase.OpzDisegno opzd)
+        protected override Color DisegnoColoreTesto(XnaBase.OpzDisegno opzd)
         {
             return m_ct;
         }
 
-        protected override Microsoft.Xna.Framework.Color DisegnoColoreSfondoTesto(XnaBase.OpzDisegno opzd)
+        protected override Color DisegnoColoreSfondoTesto(XnaBase.OpzDisegno opzd)
         {
             return m_cs;
         }
