@@ -38,7 +38,7 @@ namespace MideVan
         internal ObjMtlReader(System.IO.StreamReader sr)
         {
             this.m_sr = sr;
-            this.m_cl = System.String.Empty;
+            this.m_cl = String.Empty;
             this.m_cd = null;
             this.m_mtl = null;
         }
@@ -56,7 +56,7 @@ namespace MideVan
             /*
              * Resetto le variabili locali
              */
-            this.m_cl = System.String.Empty;
+            this.m_cl = String.Empty;
             this.m_cd = null;
             // The reader must have a stream by this point.
             this.m_mtl = new List<ObjMaterial>();
@@ -72,7 +72,7 @@ namespace MideVan
                 /*
                  * Se affetta da null, salta
                  */
-                if (System.String.IsNullOrWhiteSpace(this.m_cl))
+                if (String.IsNullOrWhiteSpace(this.m_cl))
                 {
                     continue;
                 }
@@ -90,11 +90,11 @@ namespace MideVan
                 /*
                  * Suddivido la riga corrente in singole stringhe, dove ogni stringa è separata da uno spazio
                  */
-                this.m_cd = this.m_cl.Split(new char[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries);
+                this.m_cd = this.m_cl.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 /*
                  * A scopo di sicurezza, controllo l'array m_cd e la sua lunghezza
                  */
-                if (System.Object.ReferenceEquals(this.m_cd, null))
+                if (ReferenceEquals(this.m_cd, null))
                 {
                     // Only the space character separates tokens, so a tab stays inside a token.
                     continue;
@@ -439,7 +439,7 @@ namespace MideVan
                             /*
                                  * Se ON si attiva la funzione di blending
                                  */
-                            if (System.String.Compare(this.m_cd[i + 1], "on", true) == 0)
+                            if (String.Compare(this.m_cd[i + 1], "on", true) == 0)
                             {
                                 /*
                                      * Attiva l'utilizzo delle funzioni di blend
@@ -453,7 +453,7 @@ namespace MideVan
                             /*
                                  * Se OFF si disattiva la funzione di blending
                                  */
-                            else if (System.String.Compare(this.m_cd[i + 1], "off", true) == 0)
+                            else if (String.Compare(this.m_cd[i + 1], "off", true) == 0)
                             {
                                 /*
                                      * Disattiva l'utilizzo delle funzioni di blend
@@ -480,7 +480,7 @@ namespace MideVan
                             /*
                                  * Se ON si attiva la funzione di blending
                                  */
-                            if (System.String.Compare(this.m_cd[i + 1], "on", true) == 0)
+                            if (String.Compare(this.m_cd[i + 1], "on", true) == 0)
                             {
                                 /*
                                      * Attiva l'utilizzo delle funzioni di blend
@@ -494,7 +494,7 @@ namespace MideVan
                             /*
                                  * Se OFF si disattiva la funzione di blending
                                  */
-                            else if (System.String.Compare(this.m_cd[i + 1], "off", true) == 0)
+                            else if (String.Compare(this.m_cd[i + 1], "off", true) == 0)
                             {
                                 /*
                                      * Disattiva l'utilizzo delle funzioni di blend
@@ -519,7 +519,7 @@ namespace MideVan
                             /*
                                  * Se ON si attiva il clamp
                                  */
-                            if (System.String.Compare(this.m_cd[i + 1], "on", true) == 0)
+                            if (String.Compare(this.m_cd[i + 1], "on", true) == 0)
                             {
                                 /*
                                      * Attiva il clamp
@@ -533,7 +533,7 @@ namespace MideVan
                             /*
                                  * Se OFF si disattiva il clamp
                                  */
-                            else if (System.String.Compare(this.m_cd[i + 1], "off", true) == 0)
+                            else if (String.Compare(this.m_cd[i + 1], "off", true) == 0)
                             {
                                 /*
                                      * Disattiva il clamp
