@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using XB = MideVan.XnaBase;
 
 namespace MideVan
 {
@@ -16,7 +15,7 @@ namespace MideVan
 		/// <param name="tt">Tempo totale trascorso (in secondi)</param>
 		/// <param name="dt">Tempo trascorso (in secondi) dall'ultimo disegno</param>
 		/// <param name="opzd">Opzioni di disegno</param>
-		internal abstract void Aggiorna(TimeSpan tt, TimeSpan dt, XB.OpzDisegno opzd);
+		internal abstract void Aggiorna(TimeSpan tt, TimeSpan dt, XnaBase.OpzDisegno opzd);
 
 		/// <summary>
 		/// Punto della posizione
@@ -99,7 +98,7 @@ namespace MideVan
 		}
 
 
-		internal override void Aggiorna(TimeSpan tt, TimeSpan dt, XB.OpzDisegno opzd)
+		internal override void Aggiorna(TimeSpan tt, TimeSpan dt, XnaBase.OpzDisegno opzd)
 		{
 		}
 
@@ -174,7 +173,7 @@ namespace MideVan
 		}
 
 
-		internal override void Aggiorna(TimeSpan tt, TimeSpan dt, XB.OpzDisegno opzd)
+		internal override void Aggiorna(TimeSpan tt, TimeSpan dt, XnaBase.OpzDisegno opzd)
 		{
 			// With no animation function the point stays at its last value, G3dPunto.Zero if it
 			// was never set.
