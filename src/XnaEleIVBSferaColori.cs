@@ -4,14 +4,12 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 
-using XB = MideVan.XnaBase;
-
 namespace MideVan
 {
 	/// <summary>
 	/// Superficie di una sfera dato il centro colore interno e esterno.
 	/// </summary>
-	public sealed class XnaEleIVBSferaColori : XnaEleIndVerBuffer<XB.VertexPositionNormalColor>
+	public sealed class XnaEleIVBSferaColori : XnaEleIndVerBuffer<XnaBase.VertexPositionNormalColor>
 	{
 		private G3dPunto m_cs;
 		private double m_rs;
@@ -29,9 +27,9 @@ namespace MideVan
 
 		public XnaEleIVBSferaColori(G3dPunto cs, double rs, Color col0, Color col1, int nip, int nim, bool eb, bool ab, string eis) : this(cs, rs, col0, col1, nip, nim, eb, ab, true, eis) { }
 
-		public XnaEleIVBSferaColori(G3dPunto cs, double rs, Color col0, Color col1, int nip, int nim, bool eb, bool ab, bool al, string eis) : this(cs, rs, col0, col1, nip, nim, eb, ab, al, eis, XB.EleStato.Nessuno) { }
+		public XnaEleIVBSferaColori(G3dPunto cs, double rs, Color col0, Color col1, int nip, int nim, bool eb, bool ab, bool al, string eis) : this(cs, rs, col0, col1, nip, nim, eb, ab, al, eis, XnaBase.EleStato.Nessuno) { }
 		
-		public XnaEleIVBSferaColori(G3dPunto cs, double rs, Color col0, Color col1, int nip, int nim, bool eb, bool ab, bool al, string eis, XB.EleStato st) : base(eis, st)
+		public XnaEleIVBSferaColori(G3dPunto cs, double rs, Color col0, Color col1, int nip, int nim, bool eb, bool ab, bool al, string eis, XnaBase.EleStato st) : base(eis, st)
 		{
 			this.m_cs = cs;
 			this.m_rs = rs;
@@ -58,7 +56,7 @@ namespace MideVan
 		}
 
 
-		protected override DatiBuffer[] EleIndVerCreaDatiBuffer(GraphicsDevice dev, XnaRisorse ris, XB.OpzDisegno opzd, BufferUsage usage)
+		protected override DatiBuffer[] EleIndVerCreaDatiBuffer(GraphicsDevice dev, XnaRisorse ris, XnaBase.OpzDisegno opzd, BufferUsage usage)
 		{
 			VertexBuffer vb;
 			IndexBuffer ib;
@@ -71,7 +69,7 @@ namespace MideVan
 			Color colb = m_ab ? Color.FromNonPremultiplied(m_col1.ToVector4()) : m_col1;
 			// The sphere is built in the drawing frame via RHPunto; the world matrix stays
 			// identity because the vertices are already placed.
-			XB.BCCreaSupSfera(dev, XB.RHPunto(m_cs), System.Convert.ToSingle(m_rs), cola, colb, m_nip, m_nim, usage, out vb, out ib, out nv, out pc);
+			XnaBase.BCCreaSupSfera(dev, XnaBase.RHPunto(m_cs), System.Convert.ToSingle(m_rs), cola, colb, m_nip, m_nim, usage, out vb, out ib, out nv, out pc);
 			db[0] = new DatiBuffer();
 			db[0].PrimitiveType = PrimitiveType.TriangleList;
 			db[0].BaseVertex = 0;
@@ -83,7 +81,7 @@ namespace MideVan
 			db[0].BufIndexBuffer = ib;
 			// The per-buffer sphere matches the one from EleIndVerCalcolaSferaCircoscritta, so
 			// merging and the override agree.
-			db[0].BoundingSphere = new BoundingSphere(XB.RHPunto(m_cs), Convert.ToSingle(m_rs));
+			db[0].BoundingSphere = new BoundingSphere(XnaBase.RHPunto(m_cs), Convert.ToSingle(m_rs));
 			db[0].Id = string.Empty;
 
 			return db;
@@ -95,7 +93,7 @@ namespace MideVan
 		/// </summary>
 		protected override BoundingSphere EleIndVerCalcolaSferaCircoscritta()
 		{
-			return new BoundingSphere(XB.RHPunto(m_cs), Convert.ToSingle(m_rs));
+			return new BoundingSphere(XnaBase.RHPunto(m_cs), Convert.ToSingle(m_rs));
 		}
 
 		protected override Matrix EleIndVerCreaMatriceMondo()
@@ -108,7 +106,7 @@ namespace MideVan
 			return false;
 		}
 
-		protected override Effect EleIndImpostaEffetto(XnaEffetti eff, XnaRisorse ris, XB.OpzDisegno opzd, int ind, string id)
+		protected override Effect EleIndImpostaEffetto(XnaEffetti eff, XnaRisorse ris, XnaBase.OpzDisegno opzd, int ind, string id)
 		{
 			// Transparent spheres draw both faces without culling so the inside shows through;
 			// opaque ones cull clockwise faces.
@@ -122,12 +120,12 @@ namespace MideVan
 			get { return m_ab ? 1 : 0; }
 		}
 
-		protected override void EleDisegna3D(XnaEffetti eff, XnaRisorse ris, XB.OpzDisegno opzd)
+		protected override void EleDisegna3D(XnaEffetti eff, XnaRisorse ris, XnaBase.OpzDisegno opzd)
 		{
 			base.EleDisegna3D(eff, ris, opzd);
 			// The wireframe border is drawn after the surface, and even when the surface buffers
 			// failed to build.
-			if (m_eb) XB.DisegnaWireFrameSfera(eff, XB.RHPunto(m_cs), System.Convert.ToSingle(m_rs), m_nip, m_nim, opzd.ColoreBordo(m_col0), opzd.ColoreBordo(m_col1));
+			if (m_eb) XnaBase.DisegnaWireFrameSfera(eff, XnaBase.RHPunto(m_cs), System.Convert.ToSingle(m_rs), m_nip, m_nim, opzd.ColoreBordo(m_col0), opzd.ColoreBordo(m_col1));
 		}
 
 

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
-using XB = MideVan.XnaBase;
-
 namespace MideVan
 {
 	// *** XnaEleIndVerBuffer<T>
@@ -21,7 +19,7 @@ namespace MideVan
 			m_bs = new BoundingSphere();
 		}
 		
-		protected XnaEleIndVerBuffer(string eis, XB.EleStato st) : base(st, eis)
+		protected XnaEleIndVerBuffer(string eis, XnaBase.EleStato st) : base(st, eis)
 		{
 			m_db = null;
 			m_bs = new BoundingSphere();
@@ -38,7 +36,7 @@ namespace MideVan
 		private bool Inizializzato { get { return !object.ReferenceEquals(m_db, null); } }
 
 
-		private bool CreaBuffers(GraphicsDevice dev, XnaRisorse ris, XB.OpzDisegno opzd)
+		private bool CreaBuffers(GraphicsDevice dev, XnaRisorse ris, XnaBase.OpzDisegno opzd)
 		{
 			try
 			{
@@ -109,13 +107,13 @@ namespace MideVan
 
 		// *** Funzioni "virtuali" da definire
 
-		protected abstract DatiBuffer[] EleIndVerCreaDatiBuffer(GraphicsDevice dev, XnaRisorse ris, XB.OpzDisegno opzd, BufferUsage usage);
+		protected abstract DatiBuffer[] EleIndVerCreaDatiBuffer(GraphicsDevice dev, XnaRisorse ris, XnaBase.OpzDisegno opzd, BufferUsage usage);
 
 		protected abstract Matrix EleIndVerCreaMatriceMondo();
 
 		protected abstract bool EleIndVerAggiorna(TimeSpan tt, TimeSpan dt);
 
-		protected abstract Effect EleIndImpostaEffetto(XnaEffetti eff, XnaRisorse ris, XB.OpzDisegno opzd, int ind, string id);
+		protected abstract Effect EleIndImpostaEffetto(XnaEffetti eff, XnaRisorse ris, XnaBase.OpzDisegno opzd, int ind, string id);
 
 
 		// *** Implementazioni delle funzioni di XnaElemento ***
@@ -132,9 +130,9 @@ namespace MideVan
 		}
 
 
-		protected override void EleInizializza(GraphicsDevice dev, XB.OpzDisegno opzd) { }
+		protected override void EleInizializza(GraphicsDevice dev, XnaBase.OpzDisegno opzd) { }
 		
-		protected override void EleCreaRisorse(GraphicsDevice dev, XnaRisorse ris, XB.OpzDisegno opzd)
+		protected override void EleCreaRisorse(GraphicsDevice dev, XnaRisorse ris, XnaBase.OpzDisegno opzd)
 		{
 			CreaBuffers(dev, ris, opzd);
 		}
@@ -145,16 +143,16 @@ namespace MideVan
 		}
 
 
-		protected override void EleAggiorna(TimeSpan tt, TimeSpan dt, XB.OpzDisegno opzd)
+		protected override void EleAggiorna(TimeSpan tt, TimeSpan dt, XnaBase.OpzDisegno opzd)
 		{
 			// A true result drops the buffers so the next 3D draw rebuilds them with the new data.
 			if (EleIndVerAggiorna(tt, dt)) DistruggiBuffers();
 		}
 
 		// "Posizione" indefinita
-		protected override void EleDisegna2D(SpriteBatch sb, XnaEffetti eff, XnaRisorse ris, XB.OpzDisegno opzd) { }
+		protected override void EleDisegna2D(SpriteBatch sb, XnaEffetti eff, XnaRisorse ris, XnaBase.OpzDisegno opzd) { }
 
-		protected override void EleDisegna3D(XnaEffetti eff, XnaRisorse ris, XB.OpzDisegno opzd)
+		protected override void EleDisegna3D(XnaEffetti eff, XnaRisorse ris, XnaBase.OpzDisegno opzd)
 		{
 			// Buffers are built lazily here when they are missing; if building fails nothing is
 			// drawn this frame.
@@ -225,7 +223,7 @@ namespace MideVan
 				// WriteOnly buffers cannot be read back, so such a part adds no triangle hits.
 				if (m_db[i].BufVertexBuffer.BufferUsage == BufferUsage.WriteOnly || m_db[i].BufIndexBuffer.BufferUsage == BufferUsage.WriteOnly) continue;
 				Vector3[] pt; uint[] id;
-				if (!XB.BCEstraiDati(m_db[i].BufVertexBuffer, m_db[i].BufIndexBuffer, out pt, out id)) continue;
+				if (!XnaBase.BCEstraiDati(m_db[i].BufVertexBuffer, m_db[i].BufIndexBuffer, out pt, out id)) continue;
 
 				// Indices are read three at a time as a triangle list, whatever PrimitiveType the
 				// buffer holds; leftover indices past the last whole triangle are not read.
@@ -234,7 +232,7 @@ namespace MideVan
 					Vector3 v0 = Vector3.Transform(pt[id[ii]], mm);
 					Vector3 v1 = Vector3.Transform(pt[id[ii + 1]], mm);
 					Vector3 v2 = Vector3.Transform(pt[id[ii + 2]], mm);
-					float? rd = XB.IntersecaRaggioTriangolo(r, v0, v1, v2);
+					float? rd = XnaBase.IntersecaRaggioTriangolo(r, v0, v1, v2);
 					if (rd.HasValue)
 					{
 						// Without vic the first hit found is returned, not necessarily the nearest

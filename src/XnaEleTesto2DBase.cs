@@ -4,10 +4,6 @@ using Microsoft.Xna.Framework.Graphics;
 
 namespace MideVan
 {
-	using XB = XnaBase;
-	using XEF = XnaEffetti;
-	using XR = XnaRisorse;
-
 	#region ELEMENTI2D
 
 	#region ELEMENTI TESTO 2D
@@ -37,13 +33,13 @@ namespace MideVan
 		public XnaEleTesto2DBase(G3dPunto p, string t, G2d.Allineamento a)
 			: this(p, t, a, string.Empty) { }
 		public XnaEleTesto2DBase(G3dPunto p, string t, G2d.Allineamento a, string eis)
-			: this(p, t, a, eis, XB.EleStato.Nessuno) { }
-		public XnaEleTesto2DBase(G3dPunto p, string t, G2d.Allineamento a, string eis, XB.EleStato st)
+			: this(p, t, a, eis, XnaBase.EleStato.Nessuno) { }
+		public XnaEleTesto2DBase(G3dPunto p, string t, G2d.Allineamento a, string eis, XnaBase.EleStato st)
 			: base(st, eis)
 		{
 			// The transformed point m_p is cached for drawing while m_pos keeps the source
 			// position; both are refreshed together in EleAggiorna.
-			m_p = XB.RHPunto(p);
+			m_p = XnaBase.RHPunto(p);
 			m_pos = new XnaPosFissa(p);
 			// With no leader vertex m_v equals m_p, which EleDisegna3D and EleSferaCircoscritta
 			// read as "no leader line".
@@ -85,35 +81,35 @@ namespace MideVan
 
 		#region METODI PROTECTED (BASE DEI VIRTUALI)
 
-		protected virtual float DisegnoScalaTesto(XB.OpzDisegno opzd) { return opzd.ScalaTesti; }
-		protected virtual Color DisegnoColoreTesto(XB.OpzDisegno opzd) { return opzd.ColoreTesti; }
-		protected virtual Color DisegnoColoreSfondoTesto(XB.OpzDisegno opzd) { return opzd.ColoreSfondoTesti; }
+		protected virtual float DisegnoScalaTesto(XnaBase.OpzDisegno opzd) { return opzd.ScalaTesti; }
+		protected virtual Color DisegnoColoreTesto(XnaBase.OpzDisegno opzd) { return opzd.ColoreTesti; }
+		protected virtual Color DisegnoColoreSfondoTesto(XnaBase.OpzDisegno opzd) { return opzd.ColoreSfondoTesti; }
 
 		#endregion
 
 		#region IMPLEMENTAZIONE METODI ASTRATTI PROTECTED XF_ELEMENTO
 
 		protected override bool EleHaLimiti { get { return true; } }
-		protected override void EleInizializza(GraphicsDevice dev, XB.OpzDisegno opzd) { }
-		protected override void EleCreaRisorse(GraphicsDevice dev, XR ris, XB.OpzDisegno opzd) { }
+		protected override void EleInizializza(GraphicsDevice dev, XnaBase.OpzDisegno opzd) { }
+		protected override void EleCreaRisorse(GraphicsDevice dev, XnaRisorse ris, XnaBase.OpzDisegno opzd) { }
 		protected override void EleDistruggiRisorse() { }
 
 		/// <summary>
 		/// Order matters: m_p is set before the vertex branch because a null vertex falls back to
 		/// m_p. A null position yields the origin; a null text holder keeps the last text.
 		/// </summary>
-		protected override void EleAggiorna(TimeSpan tt, TimeSpan dt, XB.OpzDisegno opzd)
+		protected override void EleAggiorna(TimeSpan tt, TimeSpan dt, XnaBase.OpzDisegno opzd)
 		{
 			if (!ReferenceEquals(m_pos, null))
 			{
 				m_pos.Aggiorna(tt, dt, opzd);
-				m_p = XB.RHPunto(m_pos.P);
+				m_p = XnaBase.RHPunto(m_pos.P);
 			}
 			else m_p = Vector3.Zero;
 			if (!ReferenceEquals(m_vsg, null))
 			{
 				m_vsg.Aggiorna(tt, dt, opzd);
-				m_v = XB.RHPunto(m_vsg.P);
+				m_v = XnaBase.RHPunto(m_vsg.P);
 			}
 			else m_v = m_p;
 			if (!ReferenceEquals(m_txt, null))
@@ -123,7 +119,7 @@ namespace MideVan
 			}
 		}
 
-		protected override void EleDisegna2D(SpriteBatch sb, XEF eff, XR ris, XB.OpzDisegno opzd)
+		protected override void EleDisegna2D(SpriteBatch sb, XnaEffetti eff, XnaRisorse ris, XnaBase.OpzDisegno opzd)
 		{
 			// Null or empty text draws nothing, not even the background rectangle.
 			if (string.IsNullOrEmpty(m_t)) return;
@@ -141,7 +137,7 @@ namespace MideVan
 				// is silently skipped.
 				if (!ReferenceEquals(fnt, null) && !ReferenceEquals(pxb, null))
 				{
-					Vector2 sc = XB.ProiettaDaMondoASchermo(sb.GraphicsDevice.Viewport, eff, m_p);
+					Vector2 sc = XnaBase.ProiettaDaMondoASchermo(sb.GraphicsDevice.Viewport, eff, m_p);
 					Vector2 tds = fnt.MisuraTesto(m_t);
 					// Measured size is scaled before alignment so the background rectangle matches
 					// the scaled glyphs.
@@ -149,15 +145,15 @@ namespace MideVan
 					Rectangle srr;
 					// Alignment returns the adjusted text origin and the background rectangle;
 					// when it fails nothing is drawn.
-					if (XB.AllineamentoTesto(sc, tds, m_a, out sc, out srr))
+					if (XnaBase.AllineamentoTesto(sc, tds, m_a, out sc, out srr))
 					{
-						XB.RiempiRettangolo(sb, pxb, srr, scol);
+						XnaBase.RiempiRettangolo(sb, pxb, srr, scol);
 						fnt.DisegnaTesto(sb, m_t, sc, col, scl, 0.5f);
 					}
 				}
 			}
 		}
-		protected override void EleDisegna3D(XEF eff, XR ris, XB.OpzDisegno opzd)
+		protected override void EleDisegna3D(XnaEffetti eff, XnaRisorse ris, XnaBase.OpzDisegno opzd)
 		{
 			if (string.IsNullOrEmpty(m_t)) return;
 			// The leader line is drawn only when a vertex exists and differs from the anchor
@@ -181,7 +177,7 @@ namespace MideVan
 		/// A lone point gets a small fixed radius of 0.1 so it still has a non-degenerate sphere
 		/// for bounds and picking; with a leader the sphere covers both ends.
 		/// </summary>
-		protected override BoundingSphere EleSferaCircoscritta(XR ris)
+		protected override BoundingSphere EleSferaCircoscritta(XnaRisorse ris)
 		{
 			if (ReferenceEquals(m_vsg, null) || (m_v == m_p))
 			{
@@ -193,7 +189,7 @@ namespace MideVan
 		/// Labels always sort last: infinite distance and group 2, after ordinary elements that use
 		/// group 0.
 		/// </summary>
-		protected override void EleOrdinaDistanza(Vector3 p, Vector3 v, XR ris, out float d, out int ili)
+		protected override void EleOrdinaDistanza(Vector3 p, Vector3 v, XnaRisorse ris, out float d, out int ili)
 		{
 			d = float.PositiveInfinity; ili = 2;
 		}
@@ -258,7 +254,7 @@ namespace MideVan
 		/// Current text, valid after the last Aggiorna call.
 		/// </summary>
 		internal abstract string Txt { get; }
-		internal abstract void Aggiorna(TimeSpan tt, TimeSpan dt, XB.OpzDisegno opzd);
+		internal abstract void Aggiorna(TimeSpan tt, TimeSpan dt, XnaBase.OpzDisegno opzd);
 		public abstract XnaStringa Clone();
 		object ICloneable.Clone() { return Clone(); }
 
@@ -293,7 +289,7 @@ namespace MideVan
 		public void ImpostaStringa(string s) { m_txt = s; }
 
 		internal override string Txt { get { return m_txt; } }
-		internal override void Aggiorna(TimeSpan tt, TimeSpan dt, XB.OpzDisegno opzd) { }
+		internal override void Aggiorna(TimeSpan tt, TimeSpan dt, XnaBase.OpzDisegno opzd) { }
 
 		public override XnaStringa Clone() { return new XnaStrFissa(this); }
 
@@ -331,7 +327,7 @@ namespace MideVan
 		/// Without a delegate the text keeps its last value. The delegate receives total and
 		/// elapsed time in seconds, e.g. 2.5 and 0.016.
 		/// </summary>
-		internal override void Aggiorna(TimeSpan tt, TimeSpan dt, XB.OpzDisegno opzd)
+		internal override void Aggiorna(TimeSpan tt, TimeSpan dt, XnaBase.OpzDisegno opzd)
 		{
 			if (ReferenceEquals(m_at, null)) return;
 			m_txt = m_at(tt.TotalSeconds, dt.TotalSeconds);

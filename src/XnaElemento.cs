@@ -6,101 +6,97 @@ using Microsoft.Xna.Framework.Graphics;
 
 namespace MideVan
 {
-	using XB = XnaBase;
-	using XEF = XnaEffetti;
-	using XR = XnaRisorse;
-
 	#region INTERFACCIA ELEMENTO G3D
 
 	[Serializable]
 	public abstract class XnaElemento : ICloneable
 	{
-		XB.EleStato m_st;
+		XnaBase.EleStato m_st;
 		string m_is;
 
-		public XnaElemento() : this(XB.EleStato.Nessuno, string.Empty) { }
-		public XnaElemento(XB.EleStato st) : this(st, string.Empty) { }
-		public XnaElemento(XB.EleStato st, string eis)
+		public XnaElemento() : this(XnaBase.EleStato.Nessuno, string.Empty) { }
+		public XnaElemento(XnaBase.EleStato st) : this(st, string.Empty) { }
+		public XnaElemento(XnaBase.EleStato st, string eis)
 		{
 			m_st = st;
 			m_is = eis;
 		}
 		public XnaElemento(XnaElemento xe) : this(xe.m_st, xe.m_is) { }
 
-		public XB.EleStato Stato { get { return m_st; } internal set { m_st = value; } }
+		public XnaBase.EleStato Stato { get { return m_st; } internal set { m_st = value; } }
 		/// <summary>
 		/// Hidden or IgnoraLimiti elements report no bounds whatever the subclass says; containers
 		/// rely on this to exclude them.
 		/// </summary>
-		public bool HaLimiti { get { if (StatoVerifica(XB.EleStato.IgnoraLimiti) || StatoVerifica(XB.EleStato.Nascosto)) return false; else return EleHaLimiti; } }
-		public bool Nascosto { get { return StatoVerifica(XB.EleStato.Nascosto); } }
+		public bool HaLimiti { get { if (StatoVerifica(XnaBase.EleStato.IgnoraLimiti) || StatoVerifica(XnaBase.EleStato.Nascosto)) return false; else return EleHaLimiti; } }
+		public bool Nascosto { get { return StatoVerifica(XnaBase.EleStato.Nascosto); } }
 		public string InfoStringa { get { return m_is; } }
 		protected abstract bool EleHaLimiti { get; }
-		public void Inizializza(GraphicsDevice dev, XB.OpzDisegno opzd)
+		public void Inizializza(GraphicsDevice dev, XnaBase.OpzDisegno opzd)
 		{
 			EleInizializza(dev, opzd);
 		}
-		protected abstract void EleInizializza(GraphicsDevice dev, XB.OpzDisegno opzd);
-		public void CreaRisorse(GraphicsDevice dev, XR ris, XB.OpzDisegno opzd)
+		protected abstract void EleInizializza(GraphicsDevice dev, XnaBase.OpzDisegno opzd);
+		public void CreaRisorse(GraphicsDevice dev, XnaRisorse ris, XnaBase.OpzDisegno opzd)
 		{
 			EleCreaRisorse(dev, ris, opzd);
 		}
-		protected abstract void EleCreaRisorse(GraphicsDevice dev, XR ris, XB.OpzDisegno opzd);
+		protected abstract void EleCreaRisorse(GraphicsDevice dev, XnaRisorse ris, XnaBase.OpzDisegno opzd);
 		public void DistruggiRisorse()
 		{
 			EleDistruggiRisorse();
 		}
 		protected abstract void EleDistruggiRisorse();
-		public void Aggiorna(TimeSpan tt, TimeSpan dt, XB.OpzDisegno opzd)
+		public void Aggiorna(TimeSpan tt, TimeSpan dt, XnaBase.OpzDisegno opzd)
 		{
 			EleAggiorna(tt, dt, opzd);
 		}
-		protected abstract void EleAggiorna(TimeSpan tt, TimeSpan dt, XB.OpzDisegno opzd);
-		public void Disegna2D(SpriteBatch sb, XEF eff, XR ris, XB.OpzDisegno opzd)
+		protected abstract void EleAggiorna(TimeSpan tt, TimeSpan dt, XnaBase.OpzDisegno opzd);
+		public void Disegna2D(SpriteBatch sb, XnaEffetti eff, XnaRisorse ris, XnaBase.OpzDisegno opzd)
 		{
 			// Hidden elements skip both 2D and 3D drawing, including the debug bounding sphere.
-			if (StatoVerifica(XB.EleStato.Nascosto)) return;
+			if (StatoVerifica(XnaBase.EleStato.Nascosto)) return;
 			EleDisegna2D(sb, eff, ris, opzd);
 		}
-		protected abstract void EleDisegna2D(SpriteBatch sb, XEF eff, XR ris, XB.OpzDisegno opzd);
-		public void Disegna3D(XEF eff, XR ris, XB.OpzDisegno opzd)
+		protected abstract void EleDisegna2D(SpriteBatch sb, XnaEffetti eff, XnaRisorse ris, XnaBase.OpzDisegno opzd);
+		public void Disegna3D(XnaEffetti eff, XnaRisorse ris, XnaBase.OpzDisegno opzd)
 		{
-			if (StatoVerifica(XB.EleStato.Nascosto)) return;
+			if (StatoVerifica(XnaBase.EleStato.Nascosto)) return;
 			EleDisegna3D(eff, ris, opzd);
 			// The bounding sphere wireframe is a debug overlay, drawn only when the options ask
 			// for it and the element has bounds.
 			if (opzd.LimitiDisegna && HaLimiti)
 			{
 				BoundingSphere sfe = EleSferaCircoscritta(ris);
-				XB.DisegnaWireFrameSfera(eff, sfe.Center, sfe.Radius, 4, 8, opzd.ColoreBordi, opzd.ColoreBordi);
+				XnaBase.DisegnaWireFrameSfera(eff, sfe.Center, sfe.Radius, 4, 8, opzd.ColoreBordi, opzd.ColoreBordi);
 			}
 		}
-		protected abstract void EleDisegna3D(XEF eff, XR ris, XB.OpzDisegno opzd);
-		public BoundingSphere SferaCircoscritta(XR ris)
+		protected abstract void EleDisegna3D(XnaEffetti eff, XnaRisorse ris, XnaBase.OpzDisegno opzd);
+		public BoundingSphere SferaCircoscritta(XnaRisorse ris)
 		{
 			return EleSferaCircoscritta(ris);
 		}
-		protected abstract BoundingSphere EleSferaCircoscritta(XR ris);
-		public void OrdinaDistanza(Vector3 p, Vector3 v, XR ris, out float d, out int ili)
+		protected abstract BoundingSphere EleSferaCircoscritta(XnaRisorse ris);
+		public void OrdinaDistanza(Vector3 p, Vector3 v, XnaRisorse ris, out float d, out int ili)
 		{
 			// Hidden elements get infinite distance and group 0, so they sort with the farthest
 			// ordinary elements.
-			if (StatoVerifica(XB.EleStato.Nascosto)) { d = float.PositiveInfinity; ili = 0; return; }
+			if (StatoVerifica(XnaBase.EleStato.Nascosto)) { d = float.PositiveInfinity; ili = 0; return; }
 			EleOrdinaDistanza(p, v, ris, out d, out ili);
 		}
-		public bool IntersecaRaggio(Ray r, bool cc, bool vic, float toll, Predicate<XnaElemento> pred, XR ris, out Vector3 pi, out string ie)
+		public bool IntersecaRaggio(Ray r, bool cc, bool vic, float toll, Predicate<XnaElemento> pred, XnaRisorse ris, out Vector3 pi, out string ie)
 		{
-			if (StatoVerifica(XB.EleStato.Nascosto)) { pi = Vector3.Zero; ie = string.Empty; return false; }
+			if (StatoVerifica(XnaBase.EleStato.Nascosto)) { pi = Vector3.Zero; ie = string.Empty; return false; }
 			return EleIntersecaRaggio(r, cc, vic, toll, pred, ris, out pi, out ie);
 		}
 		/// <summary>
 		/// States are flags; a check with several bits set succeeds only when all of them are
 		/// present.
 		/// </summary>
-		public bool StatoVerifica(XB.EleStato s) { return ((m_st & s) == s); }
-		public void StatoAggiungi(XB.EleStato s) { m_st |= s; }
-		public void StatoElimina(XB.EleStato s) { m_st &= ~s; }
-		protected virtual void EleOrdinaDistanza(Vector3 p, Vector3 v, XR ris, out float d, out int ili)
+		public bool StatoVerifica(XnaBase.EleStato s) { return ((m_st & s) == s); }
+		public void StatoAggiungi(XnaBase.EleStato s) { m_st |= s; }
+		public void StatoElimina(XnaBase.EleStato s) { m_st &= ~s; }
+		protected virtual void EleOrdinaDistanza(Vector3 p, Vector3 v, XnaRisorse ris, out float d, out int ili)
 		{
 			BoundingSphere sfe = EleSferaCircoscritta(ris);
 			// Distance is the projection of the sphere centre on the view direction v from p; e.g.
@@ -110,7 +106,7 @@ namespace MideVan
 			// ili is assigned unconditionally; only d depends on the if.
 			if (d <= 0) d = float.PositiveInfinity; ili = 0;
 		}
-		protected virtual bool EleIntersecaRaggio(Ray r, bool cc, bool vic, float toll, Predicate<XnaElemento> pred, XR ris, out Vector3 pi, out string ie)
+		protected virtual bool EleIntersecaRaggio(Ray r, bool cc, bool vic, float toll, Predicate<XnaElemento> pred, XnaRisorse ris, out Vector3 pi, out string ie)
 		{
 			if (!ReferenceEquals(pred, null) && !pred(this)) { pi = Vector3.Zero; ie = string.Empty; return false; }
 			// Without cc the default picking never hits; subclasses may handle it differently.
@@ -194,11 +190,11 @@ namespace MideVan
 				return false;
 			}
 		}
-		protected override void EleInizializza(GraphicsDevice dev, XB.OpzDisegno opzd)
+		protected override void EleInizializza(GraphicsDevice dev, XnaBase.OpzDisegno opzd)
 		{
 			foreach (XnaElemento e in m_e) e.Inizializza(dev, opzd);
 		}
-		protected override void EleCreaRisorse(GraphicsDevice dev, XR ris, XB.OpzDisegno opzd)
+		protected override void EleCreaRisorse(GraphicsDevice dev, XnaRisorse ris, XnaBase.OpzDisegno opzd)
 		{
 			foreach (XnaElemento e in m_e) e.CreaRisorse(dev, ris, opzd);
 		}
@@ -206,19 +202,19 @@ namespace MideVan
 		{
 			foreach (XnaElemento e in m_e) e.DistruggiRisorse();
 		}
-		protected override void EleAggiorna(TimeSpan tt, TimeSpan dt, XB.OpzDisegno opzd)
+		protected override void EleAggiorna(TimeSpan tt, TimeSpan dt, XnaBase.OpzDisegno opzd)
 		{
 			foreach (XnaElemento e in m_e) e.Aggiorna(tt, dt, opzd);
 		}
-		protected override void EleDisegna2D(SpriteBatch sb, XEF eff, XR ris, XB.OpzDisegno opzd)
+		protected override void EleDisegna2D(SpriteBatch sb, XnaEffetti eff, XnaRisorse ris, XnaBase.OpzDisegno opzd)
 		{
 			foreach (XnaElemento e in m_e) e.Disegna2D(sb, eff, ris, opzd);
 		}
-		protected override void EleDisegna3D(XEF eff, XR ris, XB.OpzDisegno opzd)
+		protected override void EleDisegna3D(XnaEffetti eff, XnaRisorse ris, XnaBase.OpzDisegno opzd)
 		{
 			foreach (XnaElemento e in m_e) e.Disegna3D(eff, ris, opzd);
 		}
-		protected override BoundingSphere EleSferaCircoscritta(XR ris)
+		protected override BoundingSphere EleSferaCircoscritta(XnaRisorse ris)
 		{
 			// Children without bounds or with non-finite spheres are ignored; if none remain a
 			// default sphere at the origin with radius 0 is returned.
@@ -239,7 +235,7 @@ namespace MideVan
 			}
 			return sfa;
 		}
-		protected override void EleOrdinaDistanza(Vector3 p, Vector3 v, XR ris, out float d, out int ili)
+		protected override void EleOrdinaDistanza(Vector3 p, Vector3 v, XnaRisorse ris, out float d, out int ili)
 		{
 			// Sorts by group ascending, and within a group by distance descending, so far elements
 			// come first (back to front); labels in group 2 end up last.
@@ -264,7 +260,7 @@ namespace MideVan
 		/// Returns the hit nearest to the ray origin among children; the predicate is applied by
 		/// each child, not to the container itself.
 		/// </summary>
-		protected override bool EleIntersecaRaggio(Ray r, bool cc, bool vic, float toll, Predicate<XnaElemento> pred, XR ris, out Vector3 pi, out string ie)
+		protected override bool EleIntersecaRaggio(Ray r, bool cc, bool vic, float toll, Predicate<XnaElemento> pred, XnaRisorse ris, out Vector3 pi, out string ie)
 		{
 			pi = Vector3.Zero; ie = string.Empty;
 			bool impostato = false; float m2 = 0;
