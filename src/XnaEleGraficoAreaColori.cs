@@ -485,7 +485,7 @@ namespace MideVan
         /// <param name="dev">dispositivo grafico da usare</param>
         /// <param name="opzd">opzioni di disegno</param>
         /// <param name="usage">opzioni di utilizzo</param>
-        private XnaEleIndVerBuffer<XnaBase.VertexPositionNormalColor>.DatiBuffer CreaBufferGrafico(
+        private DatiBuffer CreaBufferGrafico(
             GraphicsDevice dev, XnaBase.OpzDisegno opzd, BufferUsage usage)
         {
             // calcolo coefficienti scala
@@ -568,8 +568,7 @@ namespace MideVan
             IndexBuffer ib = new IndexBuffer(dev, typeof(UInt32), lind_arr.Length, usage);
             ib.SetData<UInt32>(lind_arr);
             // creazione datibuffer
-            XnaEleIndVerBuffer<XnaBase.VertexPositionNormalColor>.DatiBuffer res = new XnaEleIndVerBuffer<XnaBase.VertexPositionNormalColor>.DatiBuffer();
-            res = new XnaEleIndVerBuffer<XnaBase.VertexPositionNormalColor>.DatiBuffer();
+            DatiBuffer res = new DatiBuffer();
             res.PrimitiveType = PrimitiveType.TriangleList;
             res.BaseVertex = 0;
             res.MinVertexIndex = 0;
@@ -657,7 +656,7 @@ namespace MideVan
         /// <param name="dev">dispositivo grafico da usare</param>
         /// <param name="opzd">opzioni di disegno</param>
         /// <param name="usage">opzioni di utilizzo</param>
-        private XnaEleIndVerBuffer<XnaBase.VertexPositionNormalColor>.DatiBuffer CreaBufferSfondo(
+        private DatiBuffer CreaBufferSfondo(
             GraphicsDevice dev, XnaBase.OpzDisegno opzd, BufferUsage usage)
         {
             // With transparency, the background is a single quad over the whole unit frame, drawn
@@ -689,8 +688,7 @@ namespace MideVan
                 IndexBuffer ib = new IndexBuffer(dev, typeof(UInt32), 6, usage);
                 ib.SetData<UInt32>(ii);
                 // creazione datibuffer
-                XnaEleIndVerBuffer<XnaBase.VertexPositionNormalColor>.DatiBuffer res = new XnaEleIndVerBuffer<XnaBase.VertexPositionNormalColor>.DatiBuffer();
-                res = new XnaEleIndVerBuffer<XnaBase.VertexPositionNormalColor>.DatiBuffer();
+                DatiBuffer res = new DatiBuffer();
                 res.PrimitiveType = PrimitiveType.TriangleList;
                 res.BaseVertex = 0;
                 res.MinVertexIndex = 0;
@@ -787,8 +785,7 @@ namespace MideVan
             IndexBuffer ib = new IndexBuffer(dev, typeof(UInt32), lind_arr.Length, usage);
             ib.SetData<UInt32>(lind_arr);
             // creazione datibuffer
-            XnaEleIndVerBuffer<XnaBase.VertexPositionNormalColor>.DatiBuffer res = new XnaEleIndVerBuffer<XnaBase.VertexPositionNormalColor>.DatiBuffer();
-            res = new XnaEleIndVerBuffer<XnaBase.VertexPositionNormalColor>.DatiBuffer();
+            DatiBuffer res = new DatiBuffer();
             res.PrimitiveType = PrimitiveType.TriangleList;
             res.BaseVertex = 0;
             res.MinVertexIndex = 0;
