@@ -19,7 +19,7 @@ namespace MideVan
     // Note:
     // . i vertici e gli indici che formano il solido sono precalcolati in un buffer (VertexBuffer)
     //   che viene popolato quando si crea l'effetto.
-    // . il right handeness perche e' quella che abbiamo scelto con la View Matrix (XnaState.cs)
+    // . il right handeness perche e' quella che abbiamo scelto con la View Matrix (XnaCamera.cs)
     //
     public sealed class XnaEleIVBParallelepipedoColori : XnaEleIndVerBuffer<XnaBase.VertexPositionNormalColor>
         {

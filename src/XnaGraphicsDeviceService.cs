@@ -7,7 +7,7 @@ namespace MideVan
 {
     /// <summary>
     /// Helper class responsible for creating and managing the GraphicsDevice.
-    /// All GraphicsDeviceControl instances share the same GraphicsDeviceService,
+    /// All XnaGraphicsDeviceControl instances share the same XnaGraphicsDeviceService,
     /// so even though there can be many controls, there will only ever be a single
     /// underlying GraphicsDevice. This implements the standard IGraphicsDeviceService
     /// interface, which provides notification events for when the device is reset
@@ -128,7 +128,7 @@ namespace MideVan
         /// <summary>
         /// Resets the graphics device to whichever is bigger out of the specified
         /// resolution or its current size. This behavior means the device will
-        /// demand-grow to the largest of all its GraphicsDeviceControl clients.
+        /// demand-grow to the largest of all its XnaGraphicsDeviceControl clients.
         /// </summary>
         public void ResetDevice(int width, int height)
         {
