@@ -17,7 +17,6 @@ namespace MideVan
             :
             this(string.Empty, null)
         {
-            return;
         }
 
         // Costruttore
@@ -25,7 +24,6 @@ namespace MideVan
             :
             this(mn, null)
         {
-            return;
         }
 
         // Costruttore
@@ -33,7 +31,6 @@ namespace MideVan
             :
             this(mn, tr, string.Empty)
         {
-            return;
         }
 
         // Costruttore
@@ -41,7 +38,6 @@ namespace MideVan
             :
             this(mn, tr, eis, XnaBase.EleStato.Nessuno)
         {
-            return;
         }
 
         // Costruttore
@@ -54,7 +50,6 @@ namespace MideVan
             // Alpha starts at 1, so a new element is sorted as transparent only if its model is
             // not opaque.
             m_alpha = 1.0f;
-            return;
         }
 
         // Costruttore di copia
@@ -70,7 +65,6 @@ namespace MideVan
                 m_tr = xe.m_tr.Clone();
             }
             m_alpha = xe.m_alpha;
-            return;
         }
 
         #region Proprieta
@@ -85,7 +79,6 @@ namespace MideVan
             set
             {
                 m_mn = value;
-                return;
             }
         }
 
@@ -99,7 +92,6 @@ namespace MideVan
             set
             {
                 m_tr = value;
-                return;
             }
         }
 
@@ -114,7 +106,6 @@ namespace MideVan
             {
                 // No clamping here: any value below 1 switches the element to transparent sorting.
                 m_alpha = value;
-                return;
             }
         }
 
@@ -153,7 +144,6 @@ namespace MideVan
             if (!Object.ReferenceEquals(m_tr, null)) {
                 m_tr.Aggiorna(tt, dt, opzd);
             }
-            return;
         }
 
         // Disegna l'elemento in 2D
@@ -178,7 +168,6 @@ namespace MideVan
             }
             eff.MatriceMondo = mm;
             m.Disegna3D(eff, ris, m_alpha, opzd);
-            return;
         }
 
         // Calcola la sfera circoscritta all'elemento
@@ -209,7 +198,6 @@ namespace MideVan
                     ili = 1;
                 }
             }
-            return;
         }
 
         // Calcola l'intersezione tra un elemento ed un raggio
