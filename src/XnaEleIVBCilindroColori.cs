@@ -302,8 +302,7 @@ namespace MideVan
 
         public override XnaElemento Clone()
         {
-            XnaEleIVBCilindroColori x = new XnaEleIVBCilindroColori(this);
-            return x;
+            return new XnaEleIVBCilindroColori(this);
         }
 
         public override bool Equals(object obj)

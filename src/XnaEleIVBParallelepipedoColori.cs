@@ -216,8 +216,7 @@ namespace MideVan
         protected override Matrix EleIndVerCreaMatriceMondo()
             {
             // Identity because the vertices are baked into world coordinates in CreaPolilinee.
-            Matrix r = Matrix.Identity;
-            return r;
+            return Matrix.Identity;
             }
 
         // Aggiorna la matrice mondo per avere animazioni.

@@ -182,8 +182,7 @@ namespace MideVan
             if (!Object.ReferenceEquals(m_tr, null)) {
                 mm *= m_tr.M;
             }
-            BoundingSphere bs = m.SferaCircoscritta().Transform(mm);
-            return bs;
+            return m.SferaCircoscritta().Transform(mm);
         }
 
         // Richiede l'ordinamento di un elemento
