@@ -1065,12 +1065,11 @@ namespace MideVan {
          positions = new Vector3[vb.VertexCount];
          //
          {
-            int element = 0;
             try {
                // Reads only the position field out of each interleaved vertex, using the
                // declaration's stride and the element's offset.
                vb.GetData<Vector3>(
-                  element * vd.VertexStride + ep.Offset,
+                  ep.Offset,
                   positions,
                   0,
                   vb.VertexCount,
